@@ -1,0 +1,787 @@
+using boost;
+using boost.detail;
+using std;
+using BelreFen;
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+internal partial class Module1
+{
+	internal unsafe static int ckv(KeyProtectorInstaller* _This, UserInteraction* pUI, dt* Drv, SecureString InStr, int error, DialogType.Enum DialogType, DialogFlavor.Enum DialogFlavor, [MarshalAs(UnmanagedType.U1)] bool AskAgain, [MarshalAs(UnmanagedType.U1)] bool isRebootRequired, [MarshalAs(UnmanagedType.U1)] bool isPostponeAllowed)
+	{
+		int result = 0;
+		DateTime started = DateTime.Now;
+		if (pUI != null)
+		{
+			result = cxh(pUI, Drv, InStr, error, DialogType, DialogFlavor, AskAgain, isRebootRequired, isPostponeAllowed);
+			DateTime finished = DateTime.Now;
+			if ((4 == result || 3 == result) && *((byte*)_This + 27) != 0)
+			{
+				bool answeredInTime = *((byte*)_This + 26) != 0 && !(finished.Subtract(started) > TimeSpan.FromMinutes(5.0));
+				if (!answeredInTime && !cxs(pUI))
+				{
+					result = 5;
+				}
+			}
+		}
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ckw(KeyProtectorType.Enum iKeyProtectorType, [MarshalAs(UnmanagedType.U1)] bool isAutoUnlock)
+	{
+		if (iKeyProtectorType != (KeyProtectorType.Enum)1)
+		{
+			if (iKeyProtectorType == (KeyProtectorType.Enum)2 && isAutoUnlock)
+			{
+				return false;
+			}
+			return true;
+		}
+		return false;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal unsafe static void ckx(ns* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		handle.Free();
+		*(int*)_Pnode = 0;
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static IReadWriteVolume cky(ns* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		return (IReadWriteVolume)handle.Target;
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static IReadWriteVolume ckz(ns* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		return (IReadWriteVolume)handle.Target;
+	}
+
+	internal unsafe static void* cli(nt* __unnamed000, type_info* __unnamed001)
+	{
+		return null;
+	}
+
+	internal unsafe static void* clj(nt* __unnamed000)
+	{
+		return null;
+	}
+
+	internal unsafe static void clp(ej* os, int* _Val)
+	{
+		dpg(os, *_Val);
+	}
+
+	internal unsafe static void cls(KeyProtectorKind* _This)
+	{
+		KeyProtectorKind* capacity = (KeyProtectorKind*)((byte*)_This + 20);
+		if (8u <= (uint)(*(int*)capacity))
+		{
+			delete(*(int*)_This);
+		}
+		*(int*)capacity = 7;
+		*(int*)((byte*)_This + 16) = 0;
+		*(short*)_This = 0;
+	}
+
+	internal unsafe static KeyProtectorType.Enum clw(KeyProtectorKind* _This)
+	{
+		return (KeyProtectorType.Enum)(*(int*)((byte*)_This + 32));
+	}
+
+	internal unsafe static KeyProtectorKind.ProtectorUsage clx(KeyProtectorKind* _This)
+	{
+		return (KeyProtectorKind.ProtectorUsage)(*(int*)((byte*)_This + 28));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool cmd(KeyProtectorKind* _This, IReadOnlyVolume gpVolume)
+	{
+		return (object)cme(_This, gpVolume) != null;
+	}
+
+	internal unsafe static void cmm(NativeKeyData* _This)
+	{
+		NativeKeyData* keyData = (NativeKeyData*)((byte*)_This + 8);
+		bht(cmx((nx*)keyData).ID, (dt*)((byte*)_This + 12));
+		bht(cmx((nx*)keyData).FriendlyName, (dt*)((byte*)_This + 40));
+		try
+		{
+			bht(cmx((nx*)keyData).NumericalPassword, (dt*)((byte*)_This + 68));
+		}
+		catch (ExternalException)
+		{
+		}
+		bht(cmx((nx*)((byte*)_This + 8)).ExternalKeyFileName, (dt*)((byte*)_This + 96));
+	}
+
+	internal unsafe static KeyProtectorType.Enum cmn(NativeKeyData* pNativeKeyData)
+	{
+		return cmx((nx*)((byte*)pNativeKeyData + 8)).Type;
+	}
+
+	internal unsafe static dt* cmo(NativeKeyData* _This)
+	{
+		return (dt*)((byte*)_This + 12);
+	}
+
+	internal unsafe static dt* cmp(NativeKeyData* _This)
+	{
+		return (dt*)((byte*)_This + 40);
+	}
+
+	internal unsafe static dt* cmq(NativeKeyData* _This)
+	{
+		return (dt*)((byte*)_This + 68);
+	}
+
+	internal unsafe static dt* cmr(NativeKeyData* _This)
+	{
+		return (dt*)((byte*)_This + 96);
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static void cmw(nx* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		handle.Free();
+		*(int*)_Pnode = 0;
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static IKeyData cmx(nx* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		return (IKeyData)handle.Target;
+	}
+
+	internal unsafe static void cmy(nw* _This)
+	{
+		if (*(int*)_This != 0)
+		{
+			dgf((_Container_base0*)_This);
+			delete(*(int*)_This);
+		}
+		*(int*)_This = 0;
+		*(int*)((byte*)_This + 4) = 0;
+		*(int*)((byte*)_This + 8) = 0;
+	}
+
+	internal unsafe static void cna(lj* _This, TpmValidationLevel.Enum* _Val)
+	{
+		uint end = (uint)(*(int*)((byte*)_This + 4));
+		if ((uint)_Val < end && (uint)(*(int*)_This) <= (uint)_Val)
+		{
+			int index = ((int)_Val - *(int*)_This) >> 2;
+			if ((int)end == *(int*)((byte*)_This + 8))
+			{
+				cnc(_This, 1u);
+			}
+			TpmValidationLevel.Enum* source = (TpmValidationLevel.Enum*)(index * 4 + *(int*)_This);
+			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
+			bool constructed = false;
+			try
+			{
+				if (dest != null)
+				{
+					*dest = *source;
+				}
+				constructed = true;
+			}
+			finally
+			{
+				if (!constructed)
+				{
+					delete((void*)dest, (void*)dest);
+				}
+			}
+			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 4;
+		}
+		else
+		{
+			if ((int)end == *(int*)((byte*)_This + 8))
+			{
+				cnc(_This, 1u);
+			}
+			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
+			bool constructed = false;
+			try
+			{
+				if (dest != null)
+				{
+					*dest = *_Val;
+				}
+				constructed = true;
+			}
+			finally
+			{
+				if (!constructed)
+				{
+					delete((void*)dest, (void*)dest);
+				}
+			}
+			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 4;
+		}
+	}
+
+	internal unsafe static void cne(ny* __unnamed000, byte* _Ptr, uint __unnamed001)
+	{
+		delete((void*)_Ptr);
+	}
+
+	internal unsafe static void dpd(lj* _This, TpmValidationLevel.Enum* _Val)
+	{
+		uint end = (uint)(*(int*)((byte*)_This + 4));
+		if ((uint)_Val < end && (uint)(*(int*)_This) <= (uint)_Val)
+		{
+			int index = ((int)_Val - *(int*)_This) >> 2;
+			if ((int)end == *(int*)((byte*)_This + 8))
+			{
+				cnc(_This, 1u);
+			}
+			TpmValidationLevel.Enum* source = (TpmValidationLevel.Enum*)(index * 4 + *(int*)_This);
+			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
+			bool constructed = false;
+			try
+			{
+				if (dest != null)
+				{
+					*dest = *source;
+				}
+				constructed = true;
+			}
+			finally
+			{
+				if (!constructed)
+				{
+					delete((void*)dest, (void*)dest);
+				}
+			}
+			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 4;
+		}
+		else
+		{
+			if ((int)end == *(int*)((byte*)_This + 8))
+			{
+				cnc(_This, 1u);
+			}
+			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
+			bool constructed = false;
+			try
+			{
+				if (dest != null)
+				{
+					*dest = *_Val;
+				}
+				constructed = true;
+			}
+			finally
+			{
+				if (!constructed)
+				{
+					delete((void*)dest, (void*)dest);
+				}
+			}
+			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 4;
+		}
+	}
+
+	internal unsafe static byte* cni(nw* __unnamed000, byte* _First, byte* _Last, byte* _Ptr)
+	{
+		uint byteCount = (uint)(_Last - _First);
+		return (byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount;
+	}
+
+	internal unsafe static TpmValidationLevel.Enum* cnj(lj* __unnamed000, TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Ptr)
+	{
+		uint byteCount = (uint)((_Last - _First) * 4);
+		return (TpmValidationLevel.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
+	}
+
+	internal unsafe static void cnp(NativeReadOnlyVolume* _This)
+	{
+		NativeReadOnlyVolume* volume = (NativeReadOnlyVolume*)((byte*)_This + 8);
+		bht(cod((oc*)volume).DeviceID, (dt*)((byte*)_This + 12));
+		bht(cod((oc*)volume).PersistentVolumeID, (dt*)((byte*)_This + 40));
+		bht(cod((oc*)volume).DriveLetter, (dt*)((byte*)_This + 68));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool cnq(NativeReadOnlyVolume* _This)
+	{
+		return cod((oc*)((byte*)_This + 8)).Locked;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool cnr(NativeReadOnlyVolume* _This)
+	{
+		return cod((oc*)((byte*)_This + 8)).Protected;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool cns(NativeReadOnlyVolume* _This)
+	{
+		return cod((oc*)((byte*)_This + 8)).AutoUnlockEnabled;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool cnt(NativeReadOnlyVolume* _This, int iType)
+	{
+		return cod((oc*)((byte*)_This + 8)).KeyProtectorAvailable;
+	}
+
+	internal unsafe static ProtectionType.Enum cnu(NativeReadOnlyVolume* _This)
+	{
+		return cod((oc*)((byte*)_This + 8)).Protection;
+	}
+
+	internal unsafe static ConversionStatusType.Enum cnv(NativeReadOnlyVolume* _This)
+	{
+		uint ByteCount = 0u;
+		return cod((oc*)((byte*)_This + 8)).GetConversionStatus(ref ByteCount);
+	}
+
+	internal unsafe static EncryptionMethodType.Enum cnw(NativeReadOnlyVolume* _This)
+	{
+		return cod((oc*)((byte*)_This + 8)).EncryptionMethod;
+	}
+
+	internal unsafe static dt* cnx(NativeReadOnlyVolume* _This)
+	{
+		return (dt*)((byte*)_This + 12);
+	}
+
+	internal unsafe static dt* cny(NativeReadOnlyVolume* _This)
+	{
+		return (dt*)((byte*)_This + 40);
+	}
+
+	internal unsafe static dt* cnz(NativeReadOnlyVolume* _This)
+	{
+		return (dt*)((byte*)_This + 68);
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal unsafe static void coc(oc* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		handle.Free();
+		*(int*)_Pnode = 0;
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static IReadOnlyVolume cod(oc* _Pnode)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
+		return (IReadOnlyVolume)handle.Target;
+	}
+
+	internal unsafe static void coe(jy* _This, jv* _Val)
+	{
+		uint end = (uint)(*(int*)((byte*)_This + 4));
+		if ((uint)_Val < end && (uint)(*(int*)_This) <= (uint)_Val)
+		{
+			uint index = (uint)(((int)_Val - *(int*)_This) >> 3);
+			if ((int)end == *(int*)((byte*)_This + 8))
+			{
+				cbj(_This, 1u);
+			}
+			cof((ka*)((byte*)_This + 12), *(int*)((byte*)_This + 4), (int)(index * 8u) + *(int*)_This);
+			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 8;
+		}
+		else
+		{
+			if ((int)end == *(int*)((byte*)_This + 8))
+			{
+				cbj(_This, 1u);
+			}
+			cog((ka*)((byte*)_This + 12), *(int*)((byte*)_This + 4), _Val);
+			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 8;
+		}
+	}
+
+	internal unsafe static void col(oh* __unnamed000)
+	{
+		cpm((oj*)__unnamed000);
+	}
+
+	internal unsafe static void cpc(oi* __unnamed000)
+	{
+		crf((PolicyDiskInfo*)((byte*)__unnamed000 + 4));
+	}
+
+	internal unsafe static lj* cpj(lj* _This, lj* _Right)
+	{
+		if (_This != _Right)
+		{
+			dgf((_Container_base0*)_This);
+			int rightEnd = *(int*)((byte*)_Right + 4);
+			int rightBegin = *(int*)_Right;
+			int count = (rightEnd - rightBegin) >> 2;
+			if (count == 0)
+			{
+				cng(_This);
+			}
+			else
+			{
+				int begin = *(int*)_This;
+				int size = (*(int*)((byte*)_This + 4) - begin) >> 2;
+				if ((uint)count <= (uint)size)
+				{
+					memmove((void*)begin, (void*)rightBegin, (uint)((rightEnd - rightBegin) >> 2 << 2));
+					*(int*)((byte*)_This + 4) = ((*(int*)((byte*)_Right + 4) - *(int*)_Right) >> 2) * 4 + *(int*)_This;
+				}
+				else if ((uint)count <= (uint)((*(int*)((byte*)_This + 8) - begin) >> 2))
+				{
+					TpmValidationLevel.Enum* middle = (TpmValidationLevel.Enum*)(size * 4 + rightBegin);
+					cqo((TpmValidationLevel.Enum*)rightBegin, middle, (TpmValidationLevel.Enum*)begin);
+					TpmValidationLevel.Enum* end = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
+					uint tailBytes = (uint)(((*(int*)((byte*)_Right + 4) - (int)middle) >> 2) * 4);
+					*(int*)((byte*)_This + 4) = (int)((byte*)memmove((void*)end, (void*)middle, tailBytes) + tailBytes);
+				}
+				else
+				{
+					if (begin != 0)
+					{
+						delete(begin);
+					}
+					uint newCount = (uint)((*(int*)((byte*)_Right + 4) - *(int*)_Right) >> 2);
+					if (cdq(_This, newCount))
+					{
+						*(int*)((byte*)_This + 4) = (int)cqp(_This, (TpmValidationLevel.Enum*)(*(int*)_Right), (TpmValidationLevel.Enum*)(*(int*)((byte*)_Right + 4)), (TpmValidationLevel.Enum*)(*(int*)_This));
+					}
+				}
+			}
+		}
+		return _This;
+	}
+
+	internal unsafe static ll* cpk(ll* _This, ll* _Right)
+	{
+		if (_This != _Right)
+		{
+			dgf((_Container_base0*)_This);
+			int rightEnd = *(int*)((byte*)_Right + 4);
+			int rightBegin = *(int*)_Right;
+			int count = (rightEnd - rightBegin) >> 2;
+			if (count == 0)
+			{
+				cpl(_This);
+			}
+			else
+			{
+				int begin = *(int*)_This;
+				int size = (*(int*)((byte*)_This + 4) - begin) >> 2;
+				if ((uint)count <= (uint)size)
+				{
+					memmove((void*)begin, (void*)rightBegin, (uint)((rightEnd - rightBegin) >> 2 << 2));
+					*(int*)((byte*)_This + 4) = ((*(int*)((byte*)_Right + 4) - *(int*)_Right) >> 2) * 4 + *(int*)_This;
+				}
+				else if ((uint)count <= (uint)((*(int*)((byte*)_This + 8) - begin) >> 2))
+				{
+					KeyProtectorType.Enum* middle = (KeyProtectorType.Enum*)(size * 4 + rightBegin);
+					cqq((KeyProtectorType.Enum*)rightBegin, middle, (KeyProtectorType.Enum*)begin);
+					KeyProtectorType.Enum* end = (KeyProtectorType.Enum*)(*(int*)((byte*)_This + 4));
+					uint tailBytes = (uint)(((*(int*)((byte*)_Right + 4) - (int)middle) >> 2) * 4);
+					*(int*)((byte*)_This + 4) = (int)((byte*)memmove((void*)end, (void*)middle, tailBytes) + tailBytes);
+				}
+				else
+				{
+					if (begin != 0)
+					{
+						delete(begin);
+					}
+					uint newCount = (uint)((*(int*)((byte*)_Right + 4) - *(int*)_Right) >> 2);
+					if (chw(_This, newCount))
+					{
+						*(int*)((byte*)_This + 4) = (int)cqr(_This, (KeyProtectorType.Enum*)(*(int*)_Right), (KeyProtectorType.Enum*)(*(int*)((byte*)_Right + 4)), (KeyProtectorType.Enum*)(*(int*)_This));
+					}
+				}
+			}
+		}
+		return _This;
+	}
+
+	internal unsafe static void cpo(op* __unnamed000)
+	{
+		delete(*(int*)((byte*)__unnamed000 + 4));
+	}
+
+	internal unsafe static oi* cpu(oq._Node* _Pnode)
+	{
+		return (oi*)((byte*)_Pnode + 12);
+	}
+
+	internal unsafe static void cpv(ou* __unnamed000, oq._Node* _Ptr, uint __unnamed001)
+	{
+		delete((void*)_Ptr);
+	}
+
+	internal unsafe static oq._Node** cpw(oj* _This)
+	{
+		return (oq._Node**)(*(int*)((byte*)_This + 4) + 4);
+	}
+
+	internal unsafe static sbyte* cpx(oq._Node* _Pnode)
+	{
+		return (sbyte*)((byte*)_Pnode + 92);
+	}
+
+	internal unsafe static sbyte* cpy(oq._Node* _Pnode)
+	{
+		return (sbyte*)((byte*)_Pnode + 93);
+	}
+
+	internal unsafe static oq._Node** cpz(oq._Node* _Pnode)
+	{
+		return (oq._Node**)_Pnode;
+	}
+
+	internal unsafe static oq._Node** cqa(oq._Node* _Pnode)
+	{
+		return (oq._Node**)((byte*)_Pnode + 4);
+	}
+
+	internal unsafe static oq._Node** cqb(oq._Node* _Pnode)
+	{
+		return (oq._Node**)((byte*)_Pnode + 8);
+	}
+
+	internal unsafe static void cqc(oj* _This, oq._Node* _Rootnode)
+	{
+		oq._Node* node = _Rootnode;
+		if (*((sbyte*)_Rootnode + 93) == 0)
+		{
+			do
+			{
+				cqc(_This, *(oq._Node**)((byte*)node + 8));
+				node = *(oq._Node**)node;
+				oi* value = (oi*)((byte*)_Rootnode + 12);
+				crf((PolicyDiskInfo*)((byte*)value + 4));
+				delete((void*)_Rootnode);
+				_Rootnode = node;
+			}
+			while (*((sbyte*)node + 93) == 0);
+		}
+	}
+
+	internal unsafe static TpmValidationLevel.Enum* cqo(TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Dest)
+	{
+		uint byteCount = (uint)((_Last - _First) * 4);
+		memmove((void*)_Dest, (void*)_First, byteCount);
+		return (TpmValidationLevel.Enum*)((byte*)_Dest + byteCount);
+	}
+
+	internal unsafe static TpmValidationLevel.Enum* cqp(lj* __unnamed000, TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Ptr)
+	{
+		uint byteCount = (uint)((_Last - _First) * 4);
+		return (TpmValidationLevel.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
+	}
+
+	internal unsafe static KeyProtectorType.Enum* cqq(KeyProtectorType.Enum* _First, KeyProtectorType.Enum* _Last, KeyProtectorType.Enum* _Dest)
+	{
+		uint byteCount = (uint)((_Last - _First) * 4);
+		memmove((void*)_Dest, (void*)_First, byteCount);
+		return (KeyProtectorType.Enum*)((byte*)_Dest + byteCount);
+	}
+
+	internal unsafe static KeyProtectorType.Enum* cqr(ll* __unnamed000, KeyProtectorType.Enum* _First, KeyProtectorType.Enum* _Last, KeyProtectorType.Enum* _Ptr)
+	{
+		uint byteCount = (uint)((_Last - _First) * 4);
+		return (KeyProtectorType.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
+	}
+
+	internal unsafe static oi* cqs(oi* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void cqt(om* _Alval, oi* _Pdest)
+	{
+		crf((PolicyDiskInfo*)((byte*)_Pdest + 4));
+	}
+
+	internal unsafe static void crd(om* _Alval, oi* _Pdest, oi* _Src)
+	{
+		oi* original = _Pdest;
+		bool constructed = false;
+		try
+		{
+			if (_Pdest != null)
+			{
+				*(ushort*)_Pdest = *(ushort*)_Src;
+				chi((PolicyDiskInfo*)((byte*)_Pdest + 4), (PolicyDiskInfo*)((byte*)_Src + 4));
+			}
+			constructed = true;
+		}
+		finally
+		{
+			if (!constructed)
+			{
+				delete((void*)original, (void*)_Pdest);
+			}
+		}
+	}
+
+	internal unsafe static void cre(lr* _Alval, RecoveryKeyType.Enum* _Pdest, RecoveryKeyType.Enum* _Src)
+	{
+		RecoveryKeyType.Enum* original = _Pdest;
+		bool constructed = false;
+		try
+		{
+			if (_Pdest != null)
+			{
+				*_Pdest = *_Src;
+			}
+			constructed = true;
+		}
+		finally
+		{
+			if (!constructed)
+			{
+				delete((void*)original, (void*)_Pdest);
+			}
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U2)]
+	internal unsafe static char crg(PolicyDiskInfo* _This)
+	{
+		return (char)(*(ushort*)((byte*)_This + 4));
+	}
+
+	internal unsafe static void crh(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U2)] char cDriveLetter)
+	{
+		*(ushort*)((byte*)_This + 4) = towupper(cDriveLetter);
+	}
+
+	internal unsafe static EncryptionMethodType.Enum cri(PolicyDiskInfo* _This)
+	{
+		return (EncryptionMethodType.Enum)(*(int*)((byte*)_This + 8));
+	}
+
+	internal unsafe static void crj(PolicyDiskInfo* _This, EncryptionMethodType.Enum EncMethod)
+	{
+		*(int*)((byte*)_This + 8) = (int)EncMethod;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool crk(PolicyDiskInfo* _This)
+	{
+		return *((byte*)_This + 6) != 0;
+	}
+
+	internal unsafe static void crl(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U1)] bool system)
+	{
+		*(bool*)((byte*)_This + 6) = system;
+	}
+
+	internal unsafe static EncryptionFlags.Enum crm(PolicyDiskInfo* _This)
+	{
+		return (EncryptionFlags.Enum)(*(int*)((byte*)_This + 12));
+	}
+
+	internal unsafe static void crn(PolicyDiskInfo* _This, EncryptionFlags.Enum EncFlags)
+	{
+		*(int*)((byte*)_This + 12) = (int)EncFlags;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool cro(PolicyDiskInfo* _This)
+	{
+		return ((*(int*)((byte*)_This + 20) - *(int*)((byte*)_This + 16)) >> 2) != 0;
+	}
+
+	internal unsafe static lj* crp(PolicyDiskInfo* _This)
+	{
+		return (lj*)((byte*)_This + 16);
+	}
+
+	internal unsafe static void crq(PolicyDiskInfo* _This, lj* Profile)
+	{
+		lj* pDestTPMProfile = (lj*)((byte*)_This + 16);
+		cpj(pDestTPMProfile, Profile);
+	}
+
+	internal unsafe static li* crr(PolicyDiskInfo* _This)
+	{
+		return (li*)((byte*)_This + 32);
+	}
+
+	internal unsafe static KeyProtectorType.Enum crt(PolicyDiskInfo* _This)
+	{
+		return (KeyProtectorType.Enum)(*(int*)((byte*)_This + 48));
+	}
+
+	internal unsafe static void cru(PolicyDiskInfo* _This, KeyProtectorType.Enum Protector)
+	{
+		*(int*)((byte*)_This + 48) = (int)Protector;
+	}
+
+	internal unsafe static void crw(PolicyDiskInfo* _This, ll* Protectors)
+	{
+		ll* pDestKeyProtectors = (ll*)((byte*)_This + 52);
+		cpk(pDestKeyProtectors, Protectors);
+	}
+
+	internal unsafe static ProtectionType.Enum crx(PolicyDiskInfo* _This)
+	{
+		return (ProtectionType.Enum)(*(int*)((byte*)_This + 68));
+	}
+
+	internal unsafe static void cry(PolicyDiskInfo* _This, ProtectionType.Enum Protection)
+	{
+		*(int*)((byte*)_This + 68) = (int)Protection;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool crz(PolicyDiskInfo* _This)
+	{
+		return *((byte*)_This + 72) != 0;
+	}
+
+	internal unsafe static void csa(PolicyDiskInfo* _This)
+	{
+		*((sbyte*)_This + 72) = 1;
+		*(int*)((byte*)_This + 48) = 2;
+	}
+
+	internal unsafe static void csb(PolicyDiskInfo* _This)
+	{
+		if (2 == *(int*)((byte*)_This + 48) && *((byte*)_This + 72) != 0)
+		{
+			*(int*)((byte*)_This + 48) = 11;
+		}
+		*((sbyte*)_This + 72) = 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool csc(PolicyDiskInfo* _This)
+	{
+		return *((byte*)_This + 73) != 0;
+	}
+
+	internal unsafe static void csd(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U1)] bool isAutoUnlockAllowed)
+	{
+		*(bool*)((byte*)_This + 73) = isAutoUnlockAllowed;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool csq(ServerNotifier* _This)
+	{
+		int state = *(int*)((byte*)_This + 4);
+		return (uint)(state - 2) <= 1u || state == 7;
+	}
+}

@@ -1,0 +1,12 @@
+namespace SafeGuard.OutlookPlugin
+{
+    public enum EncryptionStatus
+    {
+        Plain,
+        SelfEncrypted,
+        LANVANIAEncrypted,
+        LANVANIAEncryptedUnknown,
+        Invalid,
+        Unchanged
+    }
+}

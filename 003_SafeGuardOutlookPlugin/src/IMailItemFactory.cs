@@ -1,0 +1,11 @@
+using Microsoft.Office.Interop.Outlook;
+
+using SafeGuard.OutlookPlugin.Wrapper.MailItem;
+
+namespace SafeGuard.OutlookPlugin
+{
+    interface IMailItemFactory
+    {
+        IMailItem Get(MailItem mailItem);
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+
+namespace Raldafen.SafeGuard.SGM_CBIWrapper
+{
+    public class AutoDeletion : IDisposable
+    {
+        private ArrayList m_list;
+
+        public AutoDeletion()
+        {
+            m_list = new ArrayList();
+        }
+
+        public void Add(IntPtr ptr)
+        {
+
+            System.Int64 value = ptr.ToInt64();
+
+            m_list.Add(value);
+        }
+
+        public void FreeUnmanagedExplicitly()
+        {
+            for (int nCounter = 0; nCounter < m_list.Count; nCounter++)
+            {
+                IntPtr ptr = new IntPtr((long)Convert.ToUInt64(m_list[nCounter]));
+
+                Marshal.FreeHGlobal(ptr);
+            }
+            m_list.Clear();
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                FreeUnmanagedExplicitly();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

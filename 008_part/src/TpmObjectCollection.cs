@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+
+partial class TpmObjectCollection : IEnumerable, IDisposable {
+  readonly List<TpmWrapper> items = new List<TpmWrapper>();
+  ReadOnlyCollection<TpmWrapper> readOnlyItems = null;
+
+  public TpmObjectCollection() {
+    this.readOnlyItems = new ReadOnlyCollection<TpmWrapper>(this.items);
+  }
+  void Destroy() {
+    this.Clear();
+    IDisposable disposable = this.readOnlyItems as IDisposable;
+    if (disposable != null) {
+      disposable.Dispose();
+    }
+    this.readOnlyItems = null;
+  }
+
+  public void Load(ICollection instances) {
+    this.Clear();
+    if (instances != null) {
+      IEnumerator enumerator = instances.GetEnumerator();
+      if (enumerator.MoveNext()) {
+        do {
+          this.items.Add(new TpmWrapper((System.Management.ManagementObject)(enumerator.Current)));
+        }
+        while (enumerator.MoveNext());
+      }
+      byte allAdded = (byte)(((this.items.Count == instances.Count)) ? 1 : 0);
+      Debug.Assert(allAdded != 0);
+    }
+  }
+
+  public ReadOnlyCollection<TpmWrapper> Items {
+    get {
+      return this.readOnlyItems;
+    }
+  }
+
+  public int Count {
+    get {
+      return this.items.Count;
+    }
+  }
+
+  virtual public IEnumerator GetEnumerator() {
+    return ((IEnumerator)(this.items.GetEnumerator()));
+  }
+
+  virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+    if (disposing) {
+      this.Clear();
+      IDisposable disposable = this.readOnlyItems as IDisposable;
+      if (disposable != null) {
+        disposable.Dispose();
+      }
+      this.readOnlyItems = null;
+    }
+  }
+
+  public void Dispose() {
+    this.Release(true);
+    GC.SuppressFinalize(this);
+  }
+}

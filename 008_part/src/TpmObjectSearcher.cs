@@ -1,0 +1,51 @@
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Management;
+using System.Runtime.ExceptionServices;
+
+class TpmObjectSearcher : IEnumerable, IDisposable {
+  readonly ManagementClass managementClass;
+  readonly TpmObjectCollection collection;
+
+  void Refresh() {
+    try {
+      this.collection.Clear();
+      this.collection.Load((ICollection)this.managementClass.GetInstances());
+    } catch (ManagementException) {
+      this.collection.Clear();
+    }
+  }
+  void Destroy() {
+  }
+
+  virtual public IEnumerator GetEnumerator() {
+    return (this.collection.GetEnumerator());
+  }
+
+  virtual public ReadOnlyCollection<TpmWrapper> Items {
+    get;
+  }
+
+  [HandleProcessCorruptedStateExceptions]
+  virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+    if (disposing) {
+      try {
+      } finally {
+        try {
+          ((IDisposable)(this.collection)).Dispose();
+        } finally {
+          try {
+            ((IDisposable)(this.managementClass)).Dispose();
+          } finally {
+          }
+        }
+      }
+    }
+  }
+
+  public void Dispose() {
+    this.Release(true);
+    GC.SuppressFinalize(this);
+  }
+}

@@ -1,0 +1,38 @@
+using System.Management;
+using System.Security;
+using System.Runtime.ExceptionServices;
+
+sealed class TpmWrapper : ManagementWrapper {
+  public TpmWrapper(ManagementObject managementObject) : base(managementObject) {
+  }
+  void OnRelease() {
+  }
+
+  SecureString ToSecureString(string text) {
+    int index;
+    SecureString secure = new SecureString();
+    index = 0;
+    if (0 < text.Length) {
+      do {
+        char ch = text[index];
+        secure.AppendChar(ch);
+        index = index + 1;
+      } while (index < text.Length);
+    }
+    return secure;
+  }
+
+  [HandleProcessCorruptedStateExceptions]
+  protected sealed override void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+    if (disposing) {
+      try {
+        this.OnRelease();
+      } finally {
+        base.Release(true);
+      }
+    } else {
+      base.Release(false);
+    }
+  }
+  public static string WmiPath = "\\root\\cimv2\\Security\\MicrosoftTpm:Win32_Tpm";
+}

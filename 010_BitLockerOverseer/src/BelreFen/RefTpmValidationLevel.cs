@@ -1,0 +1,12 @@
+namespace BelreFen
+{
+    public class RefTpmValidationLevel
+    {
+        public TpmValidationLevel.Enum ValidationLevel;
+
+        public RefTpmValidationLevel( TpmValidationLevel.Enum vl )
+        {
+            ValidationLevel = vl;
+        }
+    }
+}
