@@ -1,0 +1,5 @@
+partial class TpmObjectCollection {
+  public void Clear() {
+    this.items.Clear();
+  }
+}
