@@ -154,7 +154,7 @@ namespace WMIListener
                 string func = "WMIListenerWinService::WaitAndKillThread";
                 TimeSpan timeout = TimeSpan.FromMilliseconds(THREAD_STOP_TIMEOUT);
 
-                if (threadToWaitAndKill.ThreadState == ThreadState.Unstarted)
+                if (threadToWaitAndKill == null || threadToWaitAndKill.ThreadState == ThreadState.Unstarted)
                 {
                     return;
                 }

@@ -57,7 +57,14 @@ namespace Raldafen.SafeGuard.SGMTrace
             string line = string.Format("{0}{1} [{2}] {3}: {4}", stamp, kind, level, function, text);
             lock (fileLock)
             {
-                File.AppendAllText(TraceFile, line + Environment.NewLine);
+                try
+                {
+                    File.AppendAllText(TraceFile, line + Environment.NewLine);
+                }
+                catch (IOException)
+                {
+                    // Tracing never fails its caller: a line that can't be written now is dropped.
+                }
             }
         }
     }
