@@ -1,8 +1,6 @@
 namespace Evtenia.SafeGuard.LANVANIA_CppWrapper
 {
-    using msclr.interop;
     using Evtenia;
-    using std;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

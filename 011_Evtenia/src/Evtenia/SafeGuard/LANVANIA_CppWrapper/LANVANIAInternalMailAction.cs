@@ -3,8 +3,8 @@ namespace Evtenia.SafeGuard.LANVANIA_CppWrapper
     public enum LANVANIAInternalMailAction
     {
         AlwaysAsk = 0,
-        NextGenDP = 1,
-        Unchanged = 2,
-        Plain = 3
+        InternalMailEncrypt = 1,
+        InternalMailConditional = 2,
+        InternalMailPlain = 3
     }
 }

@@ -9,10 +9,10 @@ namespace Evtenia.SafeGuard.LANVANIA_CppWrapper
         Blacklist = 4,
         Username = 5,
         UsernameAffinity = 6,
-        Chars = 7,
-        Numbers = 8,
-        SpecialChars = 9,
-        KeyRows = 10,
-        KeyColumns = 11
+        MinChars = 7,
+        MinNumbers = 8,
+        MinSpecialChars = 9,
+        SameKeyRows = 10,
+        SameKeyColumns = 11
     }
 }
