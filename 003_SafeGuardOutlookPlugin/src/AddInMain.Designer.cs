@@ -7,13 +7,16 @@ namespace SafeGuard.OutlookPlugin
     using System.Diagnostics;
     using System.Security.Permissions;
     using Microsoft.VisualStudio.Tools.Applications.Runtime;
-    using Office = Microsoft.Office.Core;
     using Outlook = Microsoft.Office.Interop.Outlook;
     using System.Reflection;
     
     [StartupObjectAttribute(0), PermissionSet(SecurityAction.Demand, Name="FullTrust")]
     public sealed partial class AddInMain : Microsoft.Office.Tools.Outlook.OutlookAddInBase
     {
+        internal Microsoft.Office.Tools.CustomTaskPaneCollection CustomTaskPanes;
+        private global::System.Object missing;
+        internal Microsoft.Office.Interop.Outlook.Application Application;
+        
         [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
         public AddInMain(Factory factory, IServiceProvider serviceProvider) : 
                 base(factory, serviceProvider, "AddIn", "ThisAddIn")

@@ -3,10 +3,10 @@ using System.Windows.Forms;
 using System.Threading;
 
 using Outlook = Microsoft.Office.Interop.Outlook;
-using Office = Microsoft.Office.Core;
 
 using SafeGuard.OutlookPlugin.Encryption.FileEncryption;
 using SafeGuard.OutlookPlugin.Tracing;
+using SafeGuard.OutlookPlugin.Wrapper.Application;
 
 namespace SafeGuard.OutlookPlugin
 {
@@ -17,7 +17,7 @@ namespace SafeGuard.OutlookPlugin
             try
             {
                 TraceFactory.GetTrace().Trace(TraceLevel.Info, 0u, "Starting sgnoutlook plugin");
-                new Controller(this);
+                new Controller(new OutlookApplication(Application));
                 string executable = AddInMain.ExecutablePath;
                 bool inApp = DriverCommunicationFactory.GetDriverCommunication().IsApplicationInApp(executable);
                 TraceFactory.GetTrace().Trace(TraceLevel.Panic, 0u, string.Format("Outlook version: {2} startup path: {0} In-App: {1}", executable, inApp, Globals.AddInMain.Application.Version));

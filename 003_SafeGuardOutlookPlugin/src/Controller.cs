@@ -41,6 +41,7 @@ namespace SafeGuard.OutlookPlugin
         internal Controller(IOutlookApplication appl)
         {
             application = appl;
+            application.ItemSend += Application_ItemSend;
         }
 
         private void ReOpenMailMessage(object[] paramList)

@@ -22,6 +22,8 @@ namespace SafeGuard.OutlookPlugin {
         /// </summary>
         private static Microsoft.Office.Tools.Outlook.Factory _factory;
 
+        private static global::SafeGuard.OutlookPlugin.AddInMain _AddInMain;
+
         /// <summary>
         /// Built on the first read of Ribbons and then reused.
         /// </summary>

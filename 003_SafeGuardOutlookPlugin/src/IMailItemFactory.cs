@@ -6,6 +6,6 @@ namespace SafeGuard.OutlookPlugin
 {
     interface IMailItemFactory
     {
-        IMailItem Get(MailItem mailItem);
+        IMailItem Get(Microsoft.Office.Interop.Outlook.MailItem mailItem);
     }
 }

@@ -111,7 +111,7 @@ namespace SafeGuard.OutlookPlugin.UI
             bool inApp = AddInMain.IsInApp();
             bool keyring = DriverCommunicationFactory.GetDriverCommunication().IsKeyringAccessible();
 
-            if (mailAction == InternalMailAction.Skip)
+            if (mailAction == InternalMailAction.AlwaysAsk)
             {
                 allRecipientsInternal = false;
             }

@@ -102,7 +102,7 @@ namespace SafeGuard.OutlookPlugin.UI
       {
         string pwdMessage;
         var result = passwordCallback (password, out pwdMessage);
-        // Passwords found in the body or subject get fixed resource texts; any other non-OK result
+        // Passwords found in the body or subject get fixed resource texts; any other non-Passed result
         // shows the callback's own pwdMessage.
         if (result == Passphrase.CheckResult.BodyContainsPassword)
         {
@@ -116,7 +116,7 @@ namespace SafeGuard.OutlookPlugin.UI
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
           return false;
         }
-        else if (result != Passphrase.CheckResult.OK)
+        else if (result != Passphrase.CheckResult.Passed)
         {
           ShowErrorDialog(pwdMessage, Properties.Resources.INVALID_PWD, MessageBoxIcon.Error);
           return false;

@@ -1,0 +1,2 @@
+// The tests (tests/OutlookPlugin) reach the add-in's internal classes.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
