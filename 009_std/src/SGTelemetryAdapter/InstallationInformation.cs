@@ -2,7 +2,7 @@ using System;
 
 namespace SGTelemetryAdapter
 {
-    public sealed class InstallationInformation
+    public sealed partial class InstallationInformation
     {
         InstallationInformation()
         {

@@ -14,7 +14,7 @@ namespace SGTelemetryAdapter
 		}
 	}
 
-    public sealed class FEHandlerAdapter
+    public sealed partial class FEHandlerAdapter
     {
         FEHandlerAdapter()
 		{
@@ -84,7 +84,7 @@ namespace SGTelemetryAdapter
 	/// <summary>
 	/// Wrapper class for telemetry policy
 	/// </summary>
-	public sealed class TelemetryPolicy
+	public sealed partial class TelemetryPolicy
 	{
 		public static void InitializeLocalCache()
 		{
