@@ -39,13 +39,13 @@ namespace Tests.OutlookPlugin
         public ControllerTests()
         {
             File.WriteAllText(Path.Combine(dir, "keys.txt"), "Kepler\t" + Kepler + "\t2\t" + new string('5', 64) + "\n");
-            SetEnv("LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
-            SetEnv("LANVANIA_DRIVER_DIR", dir);
-            SetEnv("SGM_LOG_FILE", Path.Combine(dir, "log.txt"));
-            SetPolicy("InternalMailDomains", "corp.example");
+            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
+            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_DRIVER_DIR", dir);
+            OutlookHostHelper.SetEnv(savedEnv, "SGM_LOG_FILE", Path.Combine(dir, "log.txt"));
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", "corp.example");
             foreach (var name in new[] { "InternalMailAction", "OutlookAddinEnabled", "OutlookAddinEnableRtfMail", "Html5FileSizeLimit" })
             {
-                SetPolicy(name, null);
+                OutlookHostHelper.SetPolicy(savedPolicy, name, null);
             }
 
             LANVANIACppWrapper.Cleanup();
@@ -58,7 +58,7 @@ namespace Tests.OutlookPlugin
             OutlookHostHelper.Application.MaxAttachmentSizeKB = 20480;
             LANVANIACppWrapper.Cleanup();
             savedEnv.ToList().ForEach(env => Environment.SetEnvironmentVariable(env.Key, env.Value));
-            savedPolicy.ToList().ForEach(value => SetPolicy(value.Key, value.Value));
+            savedPolicy.ToList().ForEach(value => OutlookHostHelper.SetPolicy(savedPolicy, value.Key, value.Value));
             Directory.Delete(dir, true);
         }
 
@@ -68,7 +68,7 @@ namespace Tests.OutlookPlugin
             Assert.Contains("Outlook version: 16.0.0.0 startup path: " + Path.GetFullPath(Application.ExecutablePath) + " In-App: True", OutlookHostHelper.StartupTrace);
             var temp = LANVANIACppWrapper.GetInstance().GetPluginTempPath();
             Directory.CreateDirectory(Path.Combine(temp, "left"));
-            SetEnv("LANVANIA_OUTLOOK_RESTART", null);
+            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_OUTLOOK_RESTART", null);
 
             OutlookHostHelper.AddIn.OnShutdown();
 
@@ -81,7 +81,7 @@ namespace Tests.OutlookPlugin
         {
             Assert.False(Send(OutlookHostHelper.Mail("J2", OlBodyFormat.olFormatHTML, "carol@partner.example")));
 
-            SetPolicy("OutlookAddinEnabled", 0);
+            OutlookHostHelper.SetPolicy(savedPolicy, "OutlookAddinEnabled", 0);
             var mail = OutlookHostHelper.Mail("J2", OlBodyFormat.olFormatHTML, "carol@partner.example", Write("a.txt", "alpha"));
             Assert.False(Send(mail));
 
@@ -95,7 +95,7 @@ namespace Tests.OutlookPlugin
         [InlineData("carol@partner.example", false)]
         public void J3_InternalMailUnderUnchanged_AndMailWithoutInspector_AreSentUnchanged_AndLoggedAsUnchanged(string to, bool inspector)
         {
-            SetPolicy("InternalMailAction", 2);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 2);
             var mail = OutlookHostHelper.Mail("J3", OlBodyFormat.olFormatHTML, to, Write("a.txt", "alpha"));
             mail.Inspector = inspector ? mail.Inspector : null;
 
@@ -108,7 +108,7 @@ namespace Tests.OutlookPlugin
         [Fact]
         public void J4_InternalMailUnderEncrypt_IsEncryptedToTheKeplerKeyWithoutDialog_LoggedAndCounted()
         {
-            SetPolicy("InternalMailAction", 1);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
             var mail = OutlookHostHelper.Mail("J4", OlBodyFormat.olFormatHTML, "bob@corp.example;dave@corp.example", Write("a.txt", "alpha"));
 
             string telemetry;
@@ -135,8 +135,8 @@ namespace Tests.OutlookPlugin
         [InlineData("15.0.4569.1506", 0, false)]
         public void J5_RtfMailOnOutlook16_IsRefusedWithItsNotification_UnlessTheRegistryForcesIt(string version, int forced, bool refused)
         {
-            SetPolicy("InternalMailAction", 1);
-            SetPolicy("OutlookAddinEnableRtfMail", forced);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
+            OutlookHostHelper.SetPolicy(savedPolicy, "OutlookAddinEnableRtfMail", forced);
             OutlookHostHelper.Application.Version = version;
 
             Assert.Equal(refused, Send(OutlookHostHelper.Mail("J5", OlBodyFormat.olFormatRichText, "bob@corp.example", Write("a.txt", "alpha"))));
@@ -149,8 +149,8 @@ namespace Tests.OutlookPlugin
         public void GetSendUnchanged_IsFalseWithoutInternalDomains_OrWithOneExternalRecipient(string domains, string to)
         {
             // Under Unchanged a mail that is not sent unchanged goes on to the RTF check, which refuses it.
-            SetPolicy("InternalMailDomains", domains);
-            SetPolicy("InternalMailAction", 2);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", domains);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 2);
 
             Assert.True(Send(OutlookHostHelper.Mail("unchanged?", OlBodyFormat.olFormatRichText, to, Write("a.txt", "alpha"))));
             Assert.Equal(new[] { Resources.Outlook2016RTFMail }, shown);
@@ -161,8 +161,8 @@ namespace Tests.OutlookPlugin
         [InlineData(true)]
         public void J6_NoKeyring_AndFailedReplacement_ShowTheirNotificationAndCancel(bool noKeyring)
         {
-            SetPolicy("InternalMailAction", 1);
-            SetEnv("LANVANIA_KEY_FILE", noKeyring ? Path.Combine(dir, "none.txt") : Path.Combine(dir, "keys.txt"));
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
+            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_KEY_FILE", noKeyring ? Path.Combine(dir, "none.txt") : Path.Combine(dir, "keys.txt"));
             OutlookHostHelper.Application.MaxAttachmentSizeKB = 1;
 
             // Encryption makes the 1000 bytes larger than Outlook's 1 KB attachment limit.
@@ -178,7 +178,7 @@ namespace Tests.OutlookPlugin
         public void J6_Html5Failures_AndOtherErrors_AfterTheChoiceDialog_ShowTheirNotificationAndCancel(EncryptionStatus choice, int size, NotificationType expected)
         {
             // The choice dialog hosts WPF: Choice answers for the user; -1 is a copy that can no longer be read.
-            SetPolicy("Html5FileSizeLimit", 1);
+            OutlookHostHelper.SetPolicy(savedPolicy, "Html5FileSizeLimit", 1);
             var handler = new Choice { Status = choice, Confirm = true, RemoveCopies = size < 0 };
             DialogHandlerFactory.CreateDialogHandler = () => handler;
 
@@ -207,7 +207,7 @@ namespace Tests.OutlookPlugin
         [Fact]
         public void J7_SignedMailWhoseAttachmentDataDiffers_IsSavedCancelledAndReopened_AndTheOriginalClosed()
         {
-            SetPolicy("InternalMailAction", 1);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
             var mail = OutlookHostHelper.Mail("J7", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.txt", "alpha"));
             mail.Signed = true;
             var opened = OutlookHostHelper.Application.Session.OpenedItems.Count;
@@ -307,34 +307,6 @@ namespace Tests.OutlookPlugin
             return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
         }
 
-        private void SetEnv(string name, string value)
-        {
-            if (!savedEnv.ContainsKey(name))
-            {
-                savedEnv[name] = Environment.GetEnvironmentVariable(name);
-            }
 
-            Environment.SetEnvironmentVariable(name, value);
-        }
-
-        private void SetPolicy(string name, object value)
-        {
-            using (var key = Registry.LocalMachine.CreateSubKey(@"Software\Raldafen\SafeGuard Enterprise"))
-            {
-                if (!savedPolicy.ContainsKey(name))
-                {
-                    savedPolicy[name] = key.GetValue(name);
-                }
-
-                if (value == null)
-                {
-                    key.DeleteValue(name, false);
-                }
-                else
-                {
-                    key.SetValue(name, value);
-                }
-            }
-        }
     }
 }

@@ -30,7 +30,6 @@ namespace Tests.OutlookPlugin
     [Collection("SGM log")]
     public class DialogTests : IDisposable
     {
-        private const string PolicyKey = @"Software\Raldafen\SafeGuard Enterprise";
         private const string KeplerGuid = "{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b2c}";
         private const string Password = "Zebra7Lion";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "DialogTests-" + Guid.NewGuid().ToString("N"));
@@ -41,10 +40,10 @@ namespace Tests.OutlookPlugin
         {
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "keys.txt"), "Kepler\t" + KeplerGuid + "\t2\t" + new string('7', 64) + "\n");
-            SetEnv("LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
-            SetEnv("LANVANIA_DRIVER_DIR", dir);
-            SetPolicy("InternalMailDomains", null);
-            SetPolicy("InternalMailAction", null);
+            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
+            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_DRIVER_DIR", dir);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", null);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", null);
             LANVANIACppWrapper.Cleanup();
         }
 
@@ -61,7 +60,7 @@ namespace Tests.OutlookPlugin
 
             foreach (var value in savedPolicy.Keys.ToList())
             {
-                SetPolicy(value, savedPolicy[value]);
+                OutlookHostHelper.SetPolicy(savedPolicy, value, savedPolicy[value]);
             }
 
             Directory.Delete(dir, true);
@@ -130,8 +129,8 @@ namespace Tests.OutlookPlugin
         public void J3_ProgressDialog_ShowsWhileTheAttachmentsAreReplaced_AndCloses()
         {
             // Internal mail that the policy encrypts: no choice dialog, only the progress.
-            SetPolicy("InternalMailDomains", "corp.example");
-            SetPolicy("InternalMailAction", 1);
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", "corp.example");
+            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
             Choice.Progress = null;
             DialogHandlerFactory.CreateDialogHandler = () => new Choice();
             File.WriteAllText(Path.Combine(dir, "a.txt"), "alpha");
@@ -189,7 +188,7 @@ namespace Tests.OutlookPlugin
         {
             if (policy != null)
             {
-                SetPolicy(policy, value);
+                OutlookHostHelper.SetPolicy(savedPolicy, policy, value);
             }
 
             string message;
@@ -255,34 +254,6 @@ namespace Tests.OutlookPlugin
             return secure;
         }
 
-        private void SetEnv(string name, string value)
-        {
-            if (!savedEnv.ContainsKey(name))
-            {
-                savedEnv[name] = Environment.GetEnvironmentVariable(name);
-            }
 
-            Environment.SetEnvironmentVariable(name, value);
-        }
-
-        private void SetPolicy(string name, object value)
-        {
-            using (var key = Registry.LocalMachine.CreateSubKey(PolicyKey))
-            {
-                if (!savedPolicy.ContainsKey(name))
-                {
-                    savedPolicy[name] = key.GetValue(name);
-                }
-
-                if (value == null)
-                {
-                    key.DeleteValue(name, false);
-                }
-                else
-                {
-                    key.SetValue(name, value);
-                }
-            }
-        }
     }
 }

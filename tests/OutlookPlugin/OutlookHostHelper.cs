@@ -44,6 +44,38 @@ namespace Tests.OutlookPlugin
             }
         });
 
+        /// <summary>Sets an environment variable, keeping its first value in saved for the test's Dispose.</summary>
+        public static void SetEnv(IDictionary<string, string> saved, string name, string value)
+        {
+            if (!saved.ContainsKey(name))
+            {
+                saved[name] = Environment.GetEnvironmentVariable(name);
+            }
+
+            Environment.SetEnvironmentVariable(name, value);
+        }
+
+        /// <summary>Sets (null: removes) a policy value of the product key, keeping its first value in saved.</summary>
+        public static void SetPolicy(IDictionary<string, object> saved, string name, object value)
+        {
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Raldafen\SafeGuard Enterprise"))
+            {
+                if (!saved.ContainsKey(name))
+                {
+                    saved[name] = key.GetValue(name);
+                }
+
+                if (value == null)
+                {
+                    key.DeleteValue(name, false);
+                }
+                else
+                {
+                    key.SetValue(name, value);
+                }
+            }
+        }
+
         public static string StartupTrace { get; private set; }
 
         public static OutlookApp Application
