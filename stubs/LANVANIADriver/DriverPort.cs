@@ -135,7 +135,9 @@ namespace LANVANIADriver
             }
         }
 
-        private static void Count(int index)
+        // The seven operation counters in counters.txt (0 where missing), read as the telemetry adapter (009) asks
+        // for them; with reset they start again from 0.
+        public static long[] ReadCounters(bool reset)
         {
             string file = Path.Combine(Folder, "counters.txt");
             long[] values = new long[CounterNames.Length];
@@ -148,9 +150,24 @@ namespace LANVANIADriver
                     values[at] = value;
                 }
             }
+            if (reset && File.Exists(file))
+            {
+                WriteCounters(new long[CounterNames.Length]);
+            }
+            return values;
+        }
+
+        private static void Count(int index)
+        {
+            long[] values = ReadCounters(false);
             values[index]++;
+            WriteCounters(values);
+        }
+
+        private static void WriteCounters(long[] values)
+        {
             Directory.CreateDirectory(Folder);
-            File.WriteAllLines(file, CounterNames.Select((name, i) => name + "=" + values[i]).ToArray());
+            File.WriteAllLines(Path.Combine(Folder, "counters.txt"), CounterNames.Select((name, i) => name + "=" + values[i]).ToArray());
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Win32;
@@ -88,32 +87,10 @@ namespace SGTelemetryAdapter
 
 	public sealed partial class FEHandlerAdapter
 	{
-		static readonly string[] CounterNames = { "Encrypted Local Drive", "Decrypted Local Drive", "Encrypted Removable",
-			"Decrypted Removable", "Encrypted Network Share", "Decrypted Network Share", "Key Missing" };
-
-		// The driver's seven transparent-encryption counters (counters.txt in its folder, env LANVANIA_DRIVER_DIR);
-		// with reset the driver's counters start again from 0.
+		// The driver's seven transparent-encryption counters; with reset the driver's counters start again from 0.
 		public static IList<double> GetTelemetryData(bool reset)
 		{
-			string file = Path.Combine(Environment.GetEnvironmentVariable("LANVANIA_DRIVER_DIR") ?? "/tmp/LANVANIADriver", "counters.txt");
-			double[] values = new double[CounterNames.Length];
-			if (File.Exists(file))
-			{
-				foreach (string line in File.ReadAllLines(file))
-				{
-					int at = Array.IndexOf(CounterNames, line.Split('=')[0]);
-					long value;
-					if (at >= 0 && long.TryParse(line.Substring(line.IndexOf('=') + 1), out value))
-					{
-						values[at] = value;
-					}
-				}
-				if (reset)
-				{
-					File.WriteAllLines(file, CounterNames.Select(name => name + "=0").ToArray());
-				}
-			}
-			return values;
+			return LANVANIADriver.DriverPort.ReadCounters(reset).Select(value => (double)value).ToList();
 		}
 	}
 }
