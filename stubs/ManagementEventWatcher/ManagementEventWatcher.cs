@@ -1,10 +1,17 @@
 /*
  * Stand-in for the WMI event watcher of System.Management, compiled into part 013 only: WMI is a
- * Windows host, and Mono's own class throws from its constructor. It takes the event query and
- * Start; no WMI host runs here, so EventArrived is never raised.
+ * Windows host, and Mono's own class throws from its constructor. It does WMI's part for the volume
+ * change query: after Start it reads the names of the drives present every second and, when the set
+ * changes (a drive mounted or removed), raises EventArrived on the thread that called Start, through
+ * its SynchronizationContext when it has one. It stops when the handler's component is disposed.
  */
 namespace System.Management
 {
+    using System.ComponentModel;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+
     internal delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
 
     internal class EventArrivedEventArgs : EventArgs
@@ -13,6 +20,11 @@ namespace System.Management
 
     internal class ManagementEventWatcher
     {
+        private const int PollMilliseconds = 1000;
+        private SynchronizationContext context;
+        private Timer timer;
+        private string[] volumes;
+
         public ManagementEventWatcher(string query)
         {
         }
@@ -21,6 +33,46 @@ namespace System.Management
 
         public void Start()
         {
+            context = SynchronizationContext.Current;
+            volumes = Volumes();
+            timer = new Timer(Poll, null, PollMilliseconds, Timeout.Infinite);
+            if (EventArrived?.Target is IComponent component)
+            {
+                component.Disposed += (sender, e) => timer.Dispose();
+            }
+        }
+
+        private static string[] Volumes() => DriveInfo.GetDrives().Select(drive => drive.Name).OrderBy(name => name).ToArray();
+
+        private void Poll(object state)
+        {
+            try
+            {
+                string[] now = Volumes();
+                if (!now.SequenceEqual(volumes))
+                {
+                    volumes = now;
+                    if (context == null)
+                    {
+                        Raise(null);
+                    }
+                    else
+                    {
+                        context.Post(Raise, null);
+                    }
+                }
+                timer.Change(PollMilliseconds, Timeout.Infinite);
+            }
+            catch (Exception)
+            {
+                // The thread or the form that the events went to is gone (or the timer is disposed): stop watching.
+                timer.Dispose();
+            }
+        }
+
+        private void Raise(object state)
+        {
+            EventArrived?.Invoke(this, new EventArrivedEventArgs());
         }
     }
 }
