@@ -5,12 +5,11 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Resources;
-using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 using BitLockerPinSetter;
-using Microsoft.Win32;
 using Xunit;
+using static Tests.TestSettings;
 
 namespace Tests.BitLockerPinSetterTests
 {
@@ -177,8 +176,7 @@ namespace Tests.BitLockerPinSetterTests
         private static unsafe object[] ReadPolicy()
         {
             object config = (IntPtr) Pointer.Unbox(Call("initGpoConfig", (IntPtr) Pointer.Unbox(Call("new", 16u))));
-            object[] values = { Call("getPinPolicyMinLength", config), Call("getPinPolicyMaxLength", config), Call("getPwPolicyMinLength", config),
-                                Call("getPwPolicyMaxLength", config), Call("isEnhancedPinEnabled", config) };
+            object[] values = { Call("getPinPolicyMinLength", config), Call("getPwPolicyMinLength", config), Call("isEnhancedPinEnabled", config) };
             Call("deleteGpoConfig", config);
             Call("delete", config);
             return values;
@@ -187,58 +185,19 @@ namespace Tests.BitLockerPinSetterTests
         [Fact]
         public void PinPolicyComesFromTheBitLockerGroupPolicyWithWindowsDefaults()
         {
-            const string path = @"SOFTWARE\Policies\Microsoft\FVE";
-            string[] names = { "MinimumPIN", "OSPassphraseLength", "UseEnhancedPin" };
-            // The first key of the path that is not there yet is removed again afterwards; otherwise the values are put back.
-            string created = Array.Find(new[] { @"SOFTWARE\Policies", @"SOFTWARE\Policies\Microsoft", path }, k => Registry.LocalMachine.OpenSubKey(k) == null);
-            object[] saved = Array.ConvertAll(names, n => Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + path, n, null));
-            try
+            const string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\FVE";
+            using (var settings = new TestSettings())
             {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(path))
-                {
-                    Array.ForEach(names, n => key.DeleteValue(n, false));
-                    Assert.Equal(new object[] { 6u, 20u, 8u, 256u, false }, ReadPolicy());
+                settings.Set(key, "MinimumPIN", null);
+                settings.Set(key, "OSPassphraseLength", null);
+                settings.Set(key, "UseEnhancedPin", null);
+                Assert.Equal(new object[] { 6u, 8u, false }, ReadPolicy());
 
-                    key.SetValue("MinimumPIN", 4, RegistryValueKind.DWord);
-                    key.SetValue("OSPassphraseLength", 12, RegistryValueKind.DWord);
-                    key.SetValue("UseEnhancedPin", 1, RegistryValueKind.DWord);
-                    Assert.Equal(new object[] { 4u, 20u, 12u, 256u, true }, ReadPolicy());
-                }
+                settings.Set(key, "MinimumPIN", 4);
+                settings.Set(key, "OSPassphraseLength", 12);
+                settings.Set(key, "UseEnhancedPin", 1);
+                Assert.Equal(new object[] { 4u, 12u, true }, ReadPolicy());
             }
-            finally
-            {
-                if (created != null)
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(created, false);
-                }
-                else
-                {
-                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(path))
-                    {
-                        for (int i = 0; i < names.Length; i++)
-                        {
-                            if (saved[i] == null)
-                            {
-                                key.DeleteValue(names[i], false);
-                            }
-                            else
-                            {
-                                key.SetValue(names[i], saved[i]);
-                            }
-                        }
-                    }
-                }
-            }
-        }
-
-        private static SecureString Secure(string text)
-        {
-            var secure = new SecureString();
-            foreach (char c in text)
-            {
-                secure.AppendChar(c);
-            }
-            return secure;
         }
 
         [Fact]

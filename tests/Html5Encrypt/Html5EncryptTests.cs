@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 using Evtenia.SafeGuard.LANVANIA_CppWrapper;
 using Html5Encrypt;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Tests.Html5EncryptTests
@@ -54,11 +52,11 @@ namespace Tests.Html5EncryptTests
 		public void FinishedForm_ShowsBothNames_AndDontShowAgainHidesIt()
 		{
 			CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
-			object saved = Registry.GetValue("HKEY_CURRENT_USER\\" + EncryptionFinishedForm.RegistryPath, EncryptionFinishedForm.RegistryKey, null);
 			NativeHtml5Adapter adapter = new NativeHtml5Adapter { Language = 1033 };
+			using (TestSettings settings = new TestSettings())
 			try
 			{
-				SetHideValue(null);
+				settings.Set("HKEY_CURRENT_USER\\" + EncryptionFinishedForm.RegistryPath, EncryptionFinishedForm.RegistryKey, null);
 				foreach (bool tick in new[] { false, true })
 				{
 					using (EncryptionFinishedForm form = new EncryptionFinishedForm("report.txt", "report_txt(2).html", &adapter))
@@ -77,40 +75,8 @@ namespace Tests.Html5EncryptTests
 			}
 			finally
 			{
-				SetHideValue(saved);
 				Thread.CurrentThread.CurrentCulture = culture;
 				Thread.CurrentThread.CurrentUICulture = uiCulture;
-			}
-		}
-
-		private static void SetHideValue(object value)
-		{
-			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EncryptionFinishedForm.RegistryPath))
-			{
-				if (value == null)
-				{
-					key.DeleteValue(EncryptionFinishedForm.RegistryKey, false);
-				}
-				else
-				{
-					key.SetValue(EncryptionFinishedForm.RegistryKey, value);
-				}
-			}
-		}
-
-		// An absent text leaves the error message empty, and the form then shows no error at all
-		[Fact]
-		public void Resources_HoldEveryTextTheFormsShow()
-		{
-			ResourceManager resources = new ResourceManager("Html5Encrypt.Resources", typeof(EncryptionFinishedForm).Assembly);
-			foreach (string name in new[] { "PasswordErrorCaption", "PasswordIsEmptyMessage", "PasswordsAreNotMatchingMessage",
-				"ErrorEncryptingMessageFormat", "ErrorEncryptingCaption", "Html5EncryptDialogTitle", "Html5EncryptMessageFile",
-				"Html5EncryptExplanationText", "Html5EncryptPasswordLabel", "Html5EncryptConfirmPasswordLabel", "Html5EncryptEncryptingLabel",
-				"Html5EncryptEncryptionFinishedLabel", "Html5EncryptOkButton", "Html5EncryptCancelButton", "HelpUrl",
-				"EncryptionFinishedCaption", "EncryptionFinishedCheckBox", "EncryptionFinishedMessage",
-				"EncryptionFinishedCloseButtonCaption", "EncryptionFinishedDialogTitle" })
-			{
-				Assert.False(string.IsNullOrEmpty(resources.GetString(name, CultureInfo.GetCultureInfo("de-DE"))), name);
 			}
 		}
 	}

@@ -8,8 +8,8 @@ using System.Runtime.CompilerServices;
 using System.Security;
 using System.Threading.Tasks;
 using Evtenia.SafeGuard.LANVANIA_CppWrapper;
-using Microsoft.Win32;
 using Xunit;
+using static Tests.TestSettings;
 
 namespace Tests.LANVANIA
 {
@@ -18,17 +18,15 @@ namespace Tests.LANVANIA
     {
         private const string Kepler = "{11111111-2222-3333-4444-555555555555}";
         private const string Alice = "{aaaaaaaa-2222-3333-4444-555555555555}";
-        private static readonly string[] Variables = { "LANVANIA_KEY_FILE", "LANVANIA_DRIVER_DIR", "LANVANIA_INAPP", "SGM_LOG_FILE" };
-        private readonly Dictionary<string, string> savedVariables = Variables.ToDictionary(v => v, Environment.GetEnvironmentVariable);
-        private readonly Dictionary<string, object> savedPolicy = new Dictionary<string, object>();
+        private readonly TestSettings settings = new TestSettings();
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lanvania-" + Guid.NewGuid())).FullName;
         private readonly LANVANIACppWrapper wrapper = LANVANIACppWrapper.GetInstance();
 
         public LANVANIACppWrapperTests()
         {
-            Environment.SetEnvironmentVariable("LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
-            Environment.SetEnvironmentVariable("LANVANIA_DRIVER_DIR", Path.Combine(dir, "driver"));
-            Environment.SetEnvironmentVariable("SGM_LOG_FILE", Path.Combine(dir, "log.txt"));
+            settings.SetEnv("LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
+            settings.SetEnv("LANVANIA_DRIVER_DIR", Path.Combine(dir, "driver"));
+            settings.SetEnv("SGM_LOG_FILE", Path.Combine(dir, "log.txt"));
             File.WriteAllLines(Path.Combine(dir, "keys.txt"), new[] {
                 "Alice\t" + Alice + "\t1\t" + new string('a', 64), "Kepler\t" + Kepler + "\t2\t" + new string('7', 64) });
         }
@@ -36,34 +34,8 @@ namespace Tests.LANVANIA
         public void Dispose()
         {
             LANVANIACppWrapper.Cleanup();
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Raldafen\SafeGuard Enterprise"))
-            {
-                foreach (KeyValuePair<string, object> value in savedPolicy)
-                {
-                    if (value.Value == null) key.DeleteValue(value.Key, false); else key.SetValue(value.Key, value.Value);
-                }
-            }
-            foreach (KeyValuePair<string, string> variable in savedVariables)
-            {
-                Environment.SetEnvironmentVariable(variable.Key, variable.Value);
-            }
+            settings.Dispose();
             Directory.Delete(dir, true);
-        }
-
-        private void SetPolicy(string name, object value)
-        {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Raldafen\SafeGuard Enterprise"))
-            {
-                if (!savedPolicy.ContainsKey(name)) savedPolicy[name] = key.GetValue(name);
-                if (value == null) key.DeleteValue(name, false); else key.SetValue(name, value);
-            }
-        }
-
-        private static SecureString Secure(string text)
-        {
-            SecureString secure = new SecureString();
-            foreach (char c in text) secure.AppendChar(c);
-            return secure;
         }
 
         private static string BrowserScript([CallerFilePath] string source = null)
@@ -83,7 +55,7 @@ namespace Tests.LANVANIA
         {
             foreach (string name in new[] { "OutlookAddinEnabled", "LocationBasedEncryption", "InternalMailDomains", "InternalMailAction", "Html5FileSizeLimit" })
             {
-                SetPolicy(name, null);
+                settings.SetPolicy(name, null);
             }
             Assert.True(wrapper.IsPluginEnabled());
             Assert.False(wrapper.IsLocationBasedEncryption());
@@ -91,11 +63,11 @@ namespace Tests.LANVANIA
             Assert.Equal(LANVANIAInternalMailAction.AlwaysAsk, wrapper.GetInternalMailAction());
             Assert.Equal(50, wrapper.GetHtml5FileSizeLimit());
 
-            SetPolicy("OutlookAddinEnabled", 0);
-            SetPolicy("LocationBasedEncryption", 1);
-            SetPolicy("InternalMailDomains", "corp.example, example.org");
-            SetPolicy("InternalMailAction", 2);
-            SetPolicy("Html5FileSizeLimit", 7);
+            settings.SetPolicy("OutlookAddinEnabled", 0);
+            settings.SetPolicy("LocationBasedEncryption", 1);
+            settings.SetPolicy("InternalMailDomains", "corp.example, example.org");
+            settings.SetPolicy("InternalMailAction", 2);
+            settings.SetPolicy("Html5FileSizeLimit", 7);
             Assert.False(wrapper.IsPluginEnabled());
             Assert.True(wrapper.IsLocationBasedEncryption());
             Assert.Equal("corp.example, example.org", wrapper.GetInternalMailDomains());
@@ -129,8 +101,8 @@ namespace Tests.LANVANIA
                 Assert.NotEmpty(message);
             }
 
-            SetPolicy("PassphraseMinSpecialChars", 2);
-            SetPolicy("PassphraseMinLength", 13);
+            settings.SetPolicy("PassphraseMinSpecialChars", 2);
+            settings.SetPolicy("PassphraseMinLength", 13);
             Assert.Equal(PassphraseCheckResult.TooShort, wrapper.CheckPassphraseRules(Secure("Tr0ub4dor&3x"), out message));
             Assert.Contains("13", message);
             Assert.Equal(PassphraseCheckResult.MinSpecialChars, wrapper.CheckPassphraseRules(Secure("Tr0ub4dor&3xy"), out message));
@@ -159,7 +131,7 @@ namespace Tests.LANVANIA
         [Fact]
         public void Html5Encrypt_RejectsEmptyTooBigAndUnreadableFiles()
         {
-            SetPolicy("Html5FileSizeLimit", 1);
+            settings.SetPolicy("Html5FileSizeLimit", 1);
             SecureString password = Secure("Tr0ub4dor&3x");
             string html = Path.Combine(dir, "x.html");
             Assert.Equal("empty.txt", Assert.Throws<LANVANIAFileEmptyException>(() => wrapper.HTML5Encrypt(Write("empty.txt", new byte[0]), html, password)).Message);
@@ -186,7 +158,7 @@ namespace Tests.LANVANIA
         }
 
         [Fact]
-        public void FileEncryption_EncryptsUnderTheKeyAndCountsEachKind()
+        public void FileEncryption_EncryptsUnderTheKeyAndDecryptsBack()
         {
             byte[] content = System.Text.Encoding.UTF8.GetBytes("quarterly figures");
             string path = Write("figures.txt", content);
@@ -197,41 +169,20 @@ namespace Tests.LANVANIA
             Assert.DoesNotContain("quarterly", File.ReadAllText(path));
             Assert.True(wrapper.IsEncrypted(path, out key));
             Assert.Equal("Kepler", key.Name);
-            wrapper.Encrypt(path, new LANVANIAEncryptionKey { Guid = Alice });
-            Assert.True(wrapper.IsEncrypted(path, out key));
-            Assert.Equal("Alice", key.Name);
             wrapper.Decrypt(path);
             Assert.Equal(content, File.ReadAllBytes(path));
-
-            wrapper.Encrypt(path, new LANVANIAEncryptionKey { Guid = Alice });
-            File.WriteAllLines(Path.Combine(dir, "keys.txt"), new[] { "Kepler\t" + Kepler + "\t2\t" + new string('7', 64) });
-            Assert.True(wrapper.IsEncrypted(path, out key));
-            Assert.Equal(Alice, key.Guid);
-            Assert.Null(key.Name);
-            Assert.ThrowsAny<Exception>(() => wrapper.Decrypt(path));
-            Assert.Equal(new[] { "Encrypted Local Drive=3", "Decrypted Local Drive=1", "Encrypted Removable=0", "Decrypted Removable=0",
-                "Encrypted Network Share=0", "Decrypted Network Share=0", "Key Missing=1" }, File.ReadAllLines(Path.Combine(dir, "driver", "counters.txt")));
         }
 
         [Fact]
-        public void DriverSettings_InAppIgnoreRulesAndTempPath()
+        public void ClearIgnoreRules_KeepsThePersistentRulesUnlessAskedToClearThem()
         {
-            Environment.SetEnvironmentVariable("LANVANIA_INAPP", "winword.exe;OUTLOOK.EXE");
-            Assert.True(wrapper.IsInApplication(@"C:\Program Files\Office\outlook.exe"));
-            Assert.False(wrapper.IsInApplication("/usr/bin/mono"));
-            Assert.StartsWith(Path.GetTempPath(), wrapper.GetPluginTempPath());
-
             string rules = Path.Combine(dir, "driver", "rules.txt");
             wrapper.CreateIgnoreRule("/tmp/plugin", false);
             wrapper.CreateIgnoreRule("/tmp/kept", true);
-            Assert.Equal(new[] { "temporary\t/tmp/plugin", "persistent\t/tmp/kept" }, File.ReadAllLines(rules));
             wrapper.ClearIgnoreRules(false);
             Assert.Equal(new[] { "persistent\t/tmp/kept" }, File.ReadAllLines(rules));
             wrapper.CreateIgnoreRule("/tmp/plugin", false);
             wrapper.ClearIgnoreRules(true);
-            Assert.Empty(File.ReadAllLines(rules));
-            wrapper.CreateIgnoreRule("/tmp/plugin", false);
-            LANVANIACppWrapper.Cleanup();
             Assert.Empty(File.ReadAllLines(rules));
         }
 

@@ -1,5 +1,5 @@
 /*
- * Issue 7: the Outlook add-in's send hook. The add-in is loaded into the Outlook stand-in as its host program loads
+ * The Outlook add-in's send hook. The add-in is loaded into the Outlook stand-in as its host program loads
  * it, and each mail goes through Outlook's ItemSend to Controller as AddInMain joins it. Policy is in Mono's
  * registry; keys, driver and log are the stand-ins' files in a folder of the test; notifications are answered on the
  * sending thread and their texts kept.
@@ -32,20 +32,19 @@ namespace Tests.OutlookPlugin
     {
         private const string Kepler = "{5a1e2b3c-4d5e-4f60-8172-93a4b5c6d7e8}";
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ControllerTests-" + Guid.NewGuid().ToString("N"))).FullName;
-        private readonly Dictionary<string, string> savedEnv = new Dictionary<string, string>();
-        private readonly Dictionary<string, object> savedPolicy = new Dictionary<string, object>();
+        private readonly TestSettings settings = new TestSettings();
         private readonly List<string> shown = new List<string>();
 
         public ControllerTests()
         {
             File.WriteAllText(Path.Combine(dir, "keys.txt"), "Kepler\t" + Kepler + "\t2\t" + new string('5', 64) + "\n");
-            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
-            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_DRIVER_DIR", dir);
-            OutlookHostHelper.SetEnv(savedEnv, "SGM_LOG_FILE", Path.Combine(dir, "log.txt"));
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", "corp.example");
+            settings.SetEnv("LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
+            settings.SetEnv("LANVANIA_DRIVER_DIR", dir);
+            settings.SetEnv("SGM_LOG_FILE", Path.Combine(dir, "log.txt"));
+            settings.SetPolicy("InternalMailDomains", "corp.example");
             foreach (var name in new[] { "InternalMailAction", "OutlookAddinEnabled", "OutlookAddinEnableRtfMail", "Html5FileSizeLimit" })
             {
-                OutlookHostHelper.SetPolicy(savedPolicy, name, null);
+                settings.SetPolicy(name, null);
             }
 
             LANVANIACppWrapper.Cleanup();
@@ -57,18 +56,17 @@ namespace Tests.OutlookPlugin
             DialogHandlerFactory.CreateDialogHandler = null;
             OutlookHostHelper.Application.MaxAttachmentSizeKB = 20480;
             LANVANIACppWrapper.Cleanup();
-            savedEnv.ToList().ForEach(env => Environment.SetEnvironmentVariable(env.Key, env.Value));
-            savedPolicy.ToList().ForEach(value => OutlookHostHelper.SetPolicy(savedPolicy, value.Key, value.Value));
+            settings.Dispose();
             Directory.Delete(dir, true);
         }
 
         [Fact]
-        public void J1_StartupTracesVersionAndInApp_ShutdownAsksForANewOutlookAndRemovesTheTempFolder()
+        public void StartupTracesVersionAndInApp_ShutdownAsksForANewOutlookAndRemovesTheTempFolder()
         {
             Assert.Contains("Outlook version: 16.0.0.0 startup path: " + Path.GetFullPath(Application.ExecutablePath) + " In-App: True", OutlookHostHelper.StartupTrace);
             var temp = LANVANIACppWrapper.GetInstance().GetPluginTempPath();
             Directory.CreateDirectory(Path.Combine(temp, "left"));
-            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_OUTLOOK_RESTART", null);
+            settings.SetEnv("LANVANIA_OUTLOOK_RESTART", null);
 
             OutlookHostHelper.AddIn.OnShutdown();
 
@@ -77,12 +75,12 @@ namespace Tests.OutlookPlugin
         }
 
         [Fact]
-        public void J2_MailWithoutAttachments_AndAnyMailWithThePluginDisabled_AreSentUnchanged()
+        public void MailWithoutAttachments_AndAnyMailWithThePluginDisabled_AreSentUnchanged()
         {
-            Assert.False(Send(OutlookHostHelper.Mail("J2", OlBodyFormat.olFormatHTML, "carol@partner.example")));
+            Assert.False(Send(OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "carol@partner.example")));
 
-            OutlookHostHelper.SetPolicy(savedPolicy, "OutlookAddinEnabled", 0);
-            var mail = OutlookHostHelper.Mail("J2", OlBodyFormat.olFormatHTML, "carol@partner.example", Write("a.txt", "alpha"));
+            settings.SetPolicy("OutlookAddinEnabled", 0);
+            var mail = OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "carol@partner.example", Write("a.txt", "alpha"));
             Assert.False(Send(mail));
 
             Assert.Equal("alpha", Encoding.ASCII.GetString(mail.AttachmentList.Single().Data));
@@ -93,23 +91,23 @@ namespace Tests.OutlookPlugin
         [Theory]
         [InlineData("bob@corp.example", true)]
         [InlineData("carol@partner.example", false)]
-        public void J3_InternalMailUnderUnchanged_AndMailWithoutInspector_AreSentUnchanged_AndLoggedAsUnchanged(string to, bool inspector)
+        public void InternalMailUnderUnchanged_AndMailWithoutInspector_AreSentUnchanged_AndLoggedAsUnchanged(string to, bool inspector)
         {
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 2);
-            var mail = OutlookHostHelper.Mail("J3", OlBodyFormat.olFormatHTML, to, Write("a.txt", "alpha"));
+            settings.SetPolicy("InternalMailAction", 2);
+            var mail = OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, to, Write("a.txt", "alpha"));
             mail.Inspector = inspector ? mail.Inspector : null;
 
             Assert.False(Send(mail));
 
             Assert.Equal("alpha", Encoding.ASCII.GetString(mail.AttachmentList.Single().Data));
-            Assert.Contains("1508\t0\tSGMailPlugin\t<DataRoot><ARG>Alice &lt;alice@corp.example&gt;</ARG><ARG>" + to + " &lt;" + to + "&gt;</ARG><ARG>J3</ARG><ARG>a.txt (5)</ARG><ARG>Unchanged</ARG></DataRoot>", LogLines());
+            Assert.Contains("1508\t0\tSGMailPlugin\t<DataRoot><ARG>Alice &lt;alice@corp.example&gt;</ARG><ARG>" + to + " &lt;" + to + "&gt;</ARG><ARG>Q3</ARG><ARG>a.txt (5)</ARG><ARG>Unchanged</ARG></DataRoot>", LogLines());
         }
 
         [Fact]
-        public void J4_InternalMailUnderEncrypt_IsEncryptedToTheKeplerKeyWithoutDialog_LoggedAndCounted()
+        public void InternalMailUnderEncrypt_IsEncryptedToTheKeplerKeyWithoutDialog_LoggedAndCounted()
         {
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
-            var mail = OutlookHostHelper.Mail("J4", OlBodyFormat.olFormatHTML, "bob@corp.example;dave@corp.example", Write("a.txt", "alpha"));
+            settings.SetPolicy("InternalMailAction", 1);
+            var mail = OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "bob@corp.example;dave@corp.example", Write("a.txt", "alpha"));
 
             string telemetry;
             using (var server = new NamedPipeServerStream("SGTelemetry", PipeDirection.In))
@@ -125,7 +123,7 @@ namespace Tests.OutlookPlugin
             LANVANIAEncryptionKey key;
             Assert.True(LANVANIACppWrapper.GetInstance().IsEncrypted(Save(sent), out key));
             Assert.Equal(Kepler, key.Guid);
-            Assert.Contains(LogLines(), line => line.StartsWith("1508\t") && line.Contains("<ARG>J4</ARG><ARG>a.txt (" + sent.Size + ")</ARG><ARG>LANVANIAEncrypted</ARG>"));
+            Assert.Contains(LogLines(), line => line.StartsWith("1508\t") && line.Contains("<ARG>Q3</ARG><ARG>a.txt (" + sent.Size + ")</ARG><ARG>LANVANIAEncrypted</ARG>"));
             Assert.Equal("EVENT\tOutlookAddinUsage\nM\tEncryptedFiles\t1\nM\tEncryptedHtml5Files\t0\nM\tDecryptedFiles\t0\nM\tKeyMissingFiles\t0\nEND\n", telemetry);
         }
 
@@ -133,13 +131,13 @@ namespace Tests.OutlookPlugin
         [InlineData("16.0.0.0", 0, true)]
         [InlineData("16.0.0.0", 1, false)]
         [InlineData("15.0.4569.1506", 0, false)]
-        public void J5_RtfMailOnOutlook16_IsRefusedWithItsNotification_UnlessTheRegistryForcesIt(string version, int forced, bool refused)
+        public void RtfMailOnOutlook16_IsRefusedWithItsNotification_UnlessTheRegistryForcesIt(string version, int forced, bool refused)
         {
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
-            OutlookHostHelper.SetPolicy(savedPolicy, "OutlookAddinEnableRtfMail", forced);
+            settings.SetPolicy("InternalMailAction", 1);
+            settings.SetPolicy("OutlookAddinEnableRtfMail", forced);
             OutlookHostHelper.Application.Version = version;
 
-            Assert.Equal(refused, Send(OutlookHostHelper.Mail("J5", OlBodyFormat.olFormatRichText, "bob@corp.example", Write("a.txt", "alpha"))));
+            Assert.Equal(refused, Send(OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatRichText, "bob@corp.example", Write("a.txt", "alpha"))));
             Assert.Equal(refused ? new[] { Resources.Outlook2016RTFMail } : new string[0], shown);
         }
 
@@ -149,8 +147,8 @@ namespace Tests.OutlookPlugin
         public void GetSendUnchanged_IsFalseWithoutInternalDomains_OrWithOneExternalRecipient(string domains, string to)
         {
             // Under Unchanged a mail that is not sent unchanged goes on to the RTF check, which refuses it.
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", domains);
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 2);
+            settings.SetPolicy("InternalMailDomains", domains);
+            settings.SetPolicy("InternalMailAction", 2);
 
             Assert.True(Send(OutlookHostHelper.Mail("unchanged?", OlBodyFormat.olFormatRichText, to, Write("a.txt", "alpha"))));
             Assert.Equal(new[] { Resources.Outlook2016RTFMail }, shown);
@@ -159,14 +157,14 @@ namespace Tests.OutlookPlugin
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J6_NoKeyring_AndFailedReplacement_ShowTheirNotificationAndCancel(bool noKeyring)
+        public void NoKeyring_AndFailedReplacement_ShowTheirNotificationAndCancel(bool noKeyring)
         {
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
-            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_KEY_FILE", noKeyring ? Path.Combine(dir, "none.txt") : Path.Combine(dir, "keys.txt"));
+            settings.SetPolicy("InternalMailAction", 1);
+            settings.SetEnv("LANVANIA_KEY_FILE", noKeyring ? Path.Combine(dir, "none.txt") : Path.Combine(dir, "keys.txt"));
             OutlookHostHelper.Application.MaxAttachmentSizeKB = 1;
 
             // Encryption makes the 1000 bytes larger than Outlook's 1 KB attachment limit.
-            Assert.True(Send(OutlookHostHelper.Mail("J6", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.bin", new string('x', 1000)))));
+            Assert.True(Send(OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.bin", new string('x', 1000)))));
             Assert.Equal(new[] { noKeyring ? Resources.ERROR_NO_KEYRING_MESSAGE : Resources.ERROR_ENCRYPTING_ATTACHMENTS_MESSAGE }, shown);
         }
 
@@ -175,14 +173,14 @@ namespace Tests.OutlookPlugin
         [InlineData(EncryptionStatus.SelfEncrypted, 1100000, NotificationType.Html5FileSizeLimitExceeded)]
         [InlineData(EncryptionStatus.SelfEncrypted, -1, NotificationType.Html5NoReadAccess)]
         [InlineData(EncryptionStatus.LANVANIAEncryptedUnknown, 5, NotificationType.GeneralNotification)]
-        public void J6_Html5Failures_AndOtherErrors_AfterTheChoiceDialog_ShowTheirNotificationAndCancel(EncryptionStatus choice, int size, NotificationType expected)
+        public void Html5Failures_AndOtherErrors_AfterTheChoiceDialog_ShowTheirNotificationAndCancel(EncryptionStatus choice, int size, NotificationType expected)
         {
             // The choice dialog hosts WPF: Choice answers for the user; -1 is a copy that can no longer be read.
-            OutlookHostHelper.SetPolicy(savedPolicy, "Html5FileSizeLimit", 1);
+            settings.SetPolicy("Html5FileSizeLimit", 1);
             var handler = new Choice { Status = choice, Confirm = true, RemoveCopies = size < 0 };
             DialogHandlerFactory.CreateDialogHandler = () => handler;
 
-            Assert.True(Send(OutlookHostHelper.Mail("J6", OlBodyFormat.olFormatHTML, "carol@partner.example", Write("a.txt", new string('x', size < 0 ? 5 : size)))));
+            Assert.True(Send(OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "carol@partner.example", Write("a.txt", new string('x', size < 0 ? 5 : size)))));
 
             Assert.Equal(expected, handler.Notifications.Single().Key);
             var arguments = expected == NotificationType.GeneralNotification ? null : expected == NotificationType.Html5FileSizeLimitExceeded ? new List<string> { "a.txt", "1" } : new List<string> { "a.txt" };
@@ -205,10 +203,10 @@ namespace Tests.OutlookPlugin
         }
 
         [Fact]
-        public void J7_SignedMailWhoseAttachmentDataDiffers_IsSavedCancelledAndReopened_AndTheOriginalClosed()
+        public void SignedMailWhoseAttachmentDataDiffers_IsSavedCancelledAndReopened_AndTheOriginalClosed()
         {
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
-            var mail = OutlookHostHelper.Mail("J7", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.txt", "alpha"));
+            settings.SetPolicy("InternalMailAction", 1);
+            var mail = OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.txt", "alpha"));
             mail.Signed = true;
             var opened = OutlookHostHelper.Application.Session.OpenedItems.Count;
 
@@ -244,9 +242,7 @@ namespace Tests.OutlookPlugin
 
             public SecureString GetPassword()
             {
-                var password = new SecureString();
-                "Zebra7Lion".ToList().ForEach(password.AppendChar);
-                return password;
+                return TestSettings.Secure("Zebra7Lion");
             }
 
             public EncryptionStatus GetEncryptionStatus()
@@ -284,7 +280,7 @@ namespace Tests.OutlookPlugin
 
         private bool Send(OutlookMail mail)
         {
-            return OutlookHostHelper.Send(mail, form => { shown.Add(OutlookHostHelper.Texts(form)); return DialogResult.OK; });
+            return OutlookHostHelper.Send(mail, form => { shown.Add(DialogAnswerer.TextOf(form)); return DialogResult.OK; });
         }
 
         private string Write(string name, string content)

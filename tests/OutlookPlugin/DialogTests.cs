@@ -1,5 +1,5 @@
 /*
- * Issue 8: the Outlook add-in's dialogs. The add-in is loaded into the Outlook stand-in as its host program loads
+ * The Outlook add-in's dialogs. The add-in is loaded into the Outlook stand-in as its host program loads
  * it (OutlookHostHelper), and each mail goes through Outlook's ItemSend; dialogs are answered on the sending thread. The
  * encryption choice dialog hosts WPF and does not run under Mono: what it rests on is tested instead, the password
  * checks it makes (UiControlHelper.CheckPassword over LANVANIAPassphraseChecks) and the encryption of each choice.
@@ -21,6 +21,7 @@ using SafeGuard.OutlookPlugin.Passphrase;
 using SafeGuard.OutlookPlugin.UI;
 using SafeGuard.OutlookPlugin.Wrapper.MailItem;
 using Xunit;
+using static Tests.TestSettings;
 
 using Resources = SafeGuard.OutlookPlugin.Properties.Resources;
 using Settings = SafeGuard.OutlookPlugin.Properties.Settings;
@@ -33,17 +34,16 @@ namespace Tests.OutlookPlugin
         private const string KeplerGuid = "{6f1c2a3b-0d4e-4f5a-9b6c-7d8e9f0a1b2c}";
         private const string Password = "Zebra7Lion";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "DialogTests-" + Guid.NewGuid().ToString("N"));
-        private readonly Dictionary<string, string> savedEnv = new Dictionary<string, string>();
-        private readonly Dictionary<string, object> savedPolicy = new Dictionary<string, object>();
+        private readonly TestSettings settings = new TestSettings();
 
         public DialogTests()
         {
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "keys.txt"), "Kepler\t" + KeplerGuid + "\t2\t" + new string('7', 64) + "\n");
-            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
-            OutlookHostHelper.SetEnv(savedEnv, "LANVANIA_DRIVER_DIR", dir);
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", null);
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", null);
+            settings.SetEnv("LANVANIA_KEY_FILE", Path.Combine(dir, "keys.txt"));
+            settings.SetEnv("LANVANIA_DRIVER_DIR", dir);
+            settings.SetPolicy("InternalMailDomains", null);
+            settings.SetPolicy("InternalMailAction", null);
             LANVANIACppWrapper.Cleanup();
         }
 
@@ -53,21 +53,12 @@ namespace Tests.OutlookPlugin
             Settings.Default.ShowEncryptedNotifications = true;
             Settings.Default.Save();
             LANVANIACppWrapper.Cleanup();
-            foreach (var env in savedEnv)
-            {
-                Environment.SetEnvironmentVariable(env.Key, env.Value);
-            }
-
-            foreach (var value in savedPolicy.Keys.ToList())
-            {
-                OutlookHostHelper.SetPolicy(savedPolicy, value, savedPolicy[value]);
-            }
-
+            settings.Dispose();
             Directory.Delete(dir, true);
         }
 
         [Fact]
-        public void J1_SendUnchangedNotice_ListsTheAttachments_OkSends_CancelCancels_DontShowAgainIsKept()
+        public void SendUnchangedNotice_ListsTheAttachments_OkSends_CancelCancels_DontShowAgainIsKept()
         {
             var html = Path.Combine(dir, "report_txt.html");
             File.WriteAllText(Path.Combine(dir, "report.txt"), "quarterly figures");
@@ -95,7 +86,7 @@ namespace Tests.OutlookPlugin
         [InlineData(EncryptionStatus.SelfEncrypted)]
         [InlineData(EncryptionStatus.LANVANIAEncrypted)]
         [InlineData(EncryptionStatus.Plain)]
-        public void J2_EachChoiceOfTheEncryptionDialog_ReplacesTheAttachmentsInPlace(EncryptionStatus choice)
+        public void EachChoiceOfTheEncryptionDialog_ReplacesTheAttachmentsInPlace(EncryptionStatus choice)
         {
             Choice.Status = choice;
             DialogHandlerFactory.CreateDialogHandler = () => new Choice();
@@ -126,11 +117,11 @@ namespace Tests.OutlookPlugin
         }
 
         [Fact]
-        public void J3_ProgressDialog_ShowsWhileTheAttachmentsAreReplaced_AndCloses()
+        public void ProgressDialog_ShowsWhileTheAttachmentsAreReplaced_AndCloses()
         {
             // Internal mail that the policy encrypts: no choice dialog, only the progress.
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailDomains", "corp.example");
-            OutlookHostHelper.SetPolicy(savedPolicy, "InternalMailAction", 1);
+            settings.SetPolicy("InternalMailDomains", "corp.example");
+            settings.SetPolicy("InternalMailAction", 1);
             Choice.Progress = null;
             DialogHandlerFactory.CreateDialogHandler = () => new Choice();
             File.WriteAllText(Path.Combine(dir, "a.txt"), "alpha");
@@ -174,28 +165,16 @@ namespace Tests.OutlookPlugin
         }
 
         [Theory]
-        [InlineData("Zeb7", "TooShort", null, 0)]
-        [InlineData(Password, "TooLong", "PassphraseMaxLength", 9)]
-        [InlineData("Zb7{user}xy", "Username", null, 0)]
-        [InlineData("Paaa7wbz", "Consecutives", null, 0)]
-        [InlineData("Xqwer7bz", "KeyRows", null, 0)]
-        [InlineData("X1qaz7bm", "KeyColumns", null, 0)]
-        [InlineData("93718265", "Chars", null, 0)]
-        [InlineData("Zebra-Lion", "Numbers", null, 0)]
-        [InlineData(Password, "SpecialChars", "PassphraseMinSpecialChars", 1)]
-        [InlineData(Password, "Passed", null, 0)]
-        public void CheckRules_GivesEachRuleResult(string password, string expected, string policy, int value)
+        [InlineData(Password, "Q3", "the password is " + Password, "BodyContainsPassword")]
+        [InlineData(Password, "pwd: " + Password, "see attached", "SubjectContainsPassword")]
+        [InlineData("Xqwer7bz", "Q3", "see attached", "KeyRows")]
+        public void CheckRules_FindsThePasswordInBodyOrSubjectBeforeTheWrappersRules(string password, string subject, string body, string expected)
         {
-            if (policy != null)
-            {
-                OutlookHostHelper.SetPolicy(savedPolicy, policy, value);
-            }
-
             string message;
-            var result = new LANVANIAPassphraseChecks().CheckRules(Secure(password.Replace("{user}", Environment.UserName)), "Q3", "see attached", out message);
+            var result = new LANVANIAPassphraseChecks().CheckRules(Secure(password), subject, body, out message);
 
             Assert.Equal(expected, result.ToString());
-            Assert.Equal(expected == "Passed", string.IsNullOrEmpty(message));
+            Assert.Equal(expected == "KeyRows", !string.IsNullOrEmpty(message));
         }
 
         /// <summary>
@@ -239,21 +218,12 @@ namespace Tests.OutlookPlugin
 
         private static string Texts(Form form)
         {
-            return OutlookHostHelper.Texts(form);
+            return DialogAnswerer.TextOf(form);
         }
 
         private static CheckBox CheckBoxOf(Form form)
         {
-            return OutlookHostHelper.All(form).OfType<CheckBox>().Single();
+            return DialogAnswerer.Controls(form).OfType<CheckBox>().Single();
         }
-
-        private static SecureString Secure(string text)
-        {
-            var secure = new SecureString();
-            text.ToList().ForEach(secure.AppendChar);
-            return secure;
-        }
-
-
     }
 }

@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
@@ -43,38 +42,6 @@ namespace Tests.OutlookPlugin
                 File.Delete(trace);
             }
         });
-
-        /// <summary>Sets an environment variable, keeping its first value in saved for the test's Dispose.</summary>
-        public static void SetEnv(IDictionary<string, string> saved, string name, string value)
-        {
-            if (!saved.ContainsKey(name))
-            {
-                saved[name] = Environment.GetEnvironmentVariable(name);
-            }
-
-            Environment.SetEnvironmentVariable(name, value);
-        }
-
-        /// <summary>Sets (null: removes) a policy value of the product key, keeping its first value in saved.</summary>
-        public static void SetPolicy(IDictionary<string, object> saved, string name, object value)
-        {
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Raldafen\SafeGuard Enterprise"))
-            {
-                if (!saved.ContainsKey(name))
-                {
-                    saved[name] = key.GetValue(name);
-                }
-
-                if (value == null)
-                {
-                    key.DeleteValue(name, false);
-                }
-                else
-                {
-                    key.SetValue(name, value);
-                }
-            }
-        }
 
         public static string StartupTrace { get; private set; }
 
@@ -112,34 +79,13 @@ namespace Tests.OutlookPlugin
             return OnDialogs(() => Application.Send(mail), answer);
         }
 
-        /// <summary>Runs act; each modal dialog it shows on this thread is handed to answer and closed with its result.</summary>
+        /// <summary>Runs act; each modal dialog it shows on this thread is answered by the host program's DialogAnswerer.</summary>
         public static T OnDialogs<T>(Func<T> act, Func<Form, DialogResult> answer)
         {
-            var answered = new HashSet<Form>();
-            using (var timer = new Timer { Interval = 50 })
+            using (new DialogAnswerer(1, answer))
             {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f.Visible && f.Modal && answered.Add(f)).ToList())
-                    {
-                        form.DialogResult = answer(form);
-                    }
-                };
-                timer.Start();
                 return act();
             }
-        }
-
-        /// <summary>The texts a dialog shows: a message box's text (Mono keeps it in msgbox_text), else its controls'.</summary>
-        public static string Texts(Form form)
-        {
-            var field = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-            return field != null ? (string)field.GetValue(form) : string.Join(" | ", All(form).Where(c => c.Visible).Select(c => c.Text));
-        }
-
-        public static IEnumerable<Control> All(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
     }
 }

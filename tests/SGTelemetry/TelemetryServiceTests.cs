@@ -19,28 +19,27 @@ namespace Tests.SGTelemetry
     [Collection("SGTelemetry")]
     public class TelemetryServiceTests : IDisposable
     {
-        const string ProductKey = @"HKEY_LOCAL_MACHINE\Software\Raldafen\SafeGuard Enterprise";
+        const string ProductKey = TestSettings.ProductKey;
         const string TelemetryKey = ProductKey + @"\Telemetry";
         const string InventoryKey = ProductKey + @"\Inventory";
 
-        readonly List<Action> restore = new List<Action>();
+        readonly TestSettings settings = new TestSettings();
         readonly RecordingChannel channel = new RecordingChannel();
 
         public TelemetryServiceTests()
         {
-            Set(TelemetryKey, "TelemetryEnabled", null);
-            Set(TelemetryKey, "TelemetryClientGuid", null);
-            Set(TelemetryKey, "TelemetryInstrumentationKey", null);
-            Set(ProductKey, "ManagedClientConfigInstalled", 1);
-            Set(ProductKey, "StandaloneClientConfigInstalled", 1);
-            Set(ProductKey, "HadContactToLanvaniaServer", null);
-            Set(ProductKey, "CustomerId", null);
+            settings.Set(TelemetryKey, "TelemetryEnabled", null);
+            settings.Set(TelemetryKey, "TelemetryClientGuid", null);
+            settings.Set(TelemetryKey, "TelemetryInstrumentationKey", null);
+            settings.Set(ProductKey, "ManagedClientConfigInstalled", 1);
+            settings.Set(ProductKey, "StandaloneClientConfigInstalled", 1);
+            settings.Set(ProductKey, "HadContactToLanvaniaServer", null);
+            settings.Set(ProductKey, "CustomerId", null);
         }
 
         public void Dispose()
         {
-            restore.Reverse();
-            restore.ForEach(action => action());
+            settings.Dispose();
         }
 
         [Fact]
@@ -75,10 +74,10 @@ namespace Tests.SGTelemetry
                 Call(service, "OnStart", new object[] { null });
                 TelemetryConfiguration.Active.TelemetryChannel = channel;
 
-                Set(TelemetryKey, "TelemetryEnabled", 0);
+                settings.Set(TelemetryKey, "TelemetryEnabled", 0);
                 Send("EVENT\tOff Event\nM\tFiles\t1\nEND\n");
                 Assert.True(received.Wait(5000));
-                Set(TelemetryKey, "TelemetryEnabled", 1);
+                settings.Set(TelemetryKey, "TelemetryEnabled", 1);
                 Send("EVENT\tOn Event\nP\tColor\tblue\nP\tEmpty\t\nM\tFiles\t3.5\nM\tZero\t0\nEND\n");
                 Assert.True(received.Wait(5000));
                 Call(service, "OnStop");
@@ -96,22 +95,20 @@ namespace Tests.SGTelemetry
             string driverDir = Path.Combine(Path.GetTempPath(), "sgtelemetry-" + Guid.NewGuid());
             Directory.CreateDirectory(driverDir);
             File.WriteAllText(Path.Combine(driverDir, "counters.txt"), "Encrypted Local Drive=5\nDecrypted Local Drive=0\nKey Missing=1\n");
-            string oldDir = Environment.GetEnvironmentVariable("LANVANIA_DRIVER_DIR");
-            Environment.SetEnvironmentVariable("LANVANIA_DRIVER_DIR", driverDir);
-            restore.Add(() => Environment.SetEnvironmentVariable("LANVANIA_DRIVER_DIR", oldDir));
-            Set(TelemetryKey, "CreateInstalledEvent", "8.10.1");
-            Set(InventoryKey, "DeviceEncryption", 1);
-            Set(InventoryKey, "Unknown", 1);
-            Set(InventoryKey, "FileShare", 1);
+            settings.SetEnv("LANVANIA_DRIVER_DIR", driverDir);
+            settings.Set(TelemetryKey, "CreateInstalledEvent", "8.10.1");
+            settings.Set(InventoryKey, "DeviceEncryption", 1);
+            settings.Set(InventoryKey, "Unknown", 1);
+            settings.Set(InventoryKey, "FileShare", 1);
             using (var service = new TelemetryWinService())
             {
                 TelemetryConfiguration.Active.TelemetryChannel = channel;
-                Set(TelemetryKey, "TelemetryEnabled", 0);
+                settings.Set(TelemetryKey, "TelemetryEnabled", 0);
                 Call(service, "TimerElapsed", null, null);
                 Assert.Empty(channel.Events);
                 Assert.Equal(0, channel.Flushes);
 
-                Set(TelemetryKey, "TelemetryEnabled", 1);
+                settings.Set(TelemetryKey, "TelemetryEnabled", 1);
                 Call(service, "TimerElapsed", null, null);
                 Call(service, "TimerElapsed", null, null); // counters reset, no installed flag left: nothing to send
             }
@@ -131,20 +128,20 @@ namespace Tests.SGTelemetry
         [Fact]
         public void ClientGuid_IsCreatedOnlyWhenClientIsReady_KeyAndCustomerFromRegistry()
         {
-            Set(TelemetryKey, "TelemetryInstrumentationKey", "11111111-2222-3333-4444-555555555555");
-            Set(ProductKey, "CustomerId", "C-42");
-            Set(ProductKey, "StandaloneClientConfigInstalled", 0);
+            settings.Set(TelemetryKey, "TelemetryInstrumentationKey", "11111111-2222-3333-4444-555555555555");
+            settings.Set(ProductKey, "CustomerId", "C-42");
+            settings.Set(ProductKey, "StandaloneClientConfigInstalled", 0);
             var adapter = new AzureAdapter();
             TelemetryConfiguration.Active.TelemetryChannel = channel;
             adapter.TelemetryEnabled = true;
 
             Assert.False(adapter.Initialize()); // managed config without standalone config and without server contact
-            Set(ProductKey, "ManagedClientConfigInstalled", 0);
-            Set(ProductKey, "HadContactToLanvaniaServer", 1);
+            settings.Set(ProductKey, "ManagedClientConfigInstalled", 0);
+            settings.Set(ProductKey, "HadContactToLanvaniaServer", 1);
             Assert.False(adapter.Initialize());
             Assert.Null(Registry.GetValue(TelemetryKey, "TelemetryClientGuid", null));
 
-            Set(ProductKey, "ManagedClientConfigInstalled", 1);
+            settings.Set(ProductKey, "ManagedClientConfigInstalled", 1);
             Assert.True(adapter.Initialize());
             string guid = (string)Registry.GetValue(TelemetryKey, "TelemetryClientGuid", null);
             Assert.True(Guid.TryParse(guid, out _));
@@ -157,28 +154,6 @@ namespace Tests.SGTelemetry
             Assert.Equal(guid, sent.Context.User.Id);
             Assert.Equal("C-42", sent.Context.User.AccountId);
             Assert.Equal(guid, (string)Registry.GetValue(TelemetryKey, "TelemetryClientGuid", null));
-        }
-
-        void Set(string key, string name, object value)
-        {
-            object old = Registry.GetValue(key, name, null);
-            restore.Add(() => Write(key, name, old));
-            Write(key, name, value);
-        }
-
-        static void Write(string key, string name, object value)
-        {
-            using (RegistryKey opened = Registry.LocalMachine.CreateSubKey(key.Substring(key.IndexOf('\\') + 1)))
-            {
-                if (value != null)
-                {
-                    opened.SetValue(name, value);
-                }
-                else
-                {
-                    opened.DeleteValue(name, false);
-                }
-            }
         }
 
         static void Send(string text, int timeout = 5000)

@@ -27,22 +27,19 @@ namespace Tests.WMIListener
         }
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), "wmilistener-" + Guid.NewGuid().ToString("N"));
-        private readonly string[] names = { "SGMTRACE_FILE", "WMI_EVENT_FILE", "MONO_EVENTLOG_TYPE" };
-        private readonly string[] saved;
+        private readonly TestSettings settings = new TestSettings();
 
         public WMIListenerTests()
         {
-            saved = names.Select(Environment.GetEnvironmentVariable).ToArray();
             Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("SGMTRACE_FILE", Path.Combine(dir, "trace.log"));
-            Environment.SetEnvironmentVariable("WMI_EVENT_FILE", Path.Combine(dir, "events.log"));
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(dir, "eventlog"));
+            settings.SetEnv("SGMTRACE_FILE", Path.Combine(dir, "trace.log"));
+            settings.SetEnv("WMI_EVENT_FILE", Path.Combine(dir, "events.log"));
+            settings.SetEnv("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(dir, "eventlog"));
         }
 
         public void Dispose()
         {
-            for (int i = 0; i < names.Length; i++)
-                Environment.SetEnvironmentVariable(names[i], saved[i]);
+            settings.Dispose();
             Directory.Delete(dir, true);
         }
 

@@ -77,6 +77,21 @@ namespace OutlookStandIn
         private readonly Dictionary<Form, DateTime> shown = new Dictionary<Form, DateTime>();
 
         public DialogAnswerer(int delay, DialogResult answer, bool tick)
+            : this(delay, form =>
+            {
+                foreach (var box in Controls(form).OfType<CheckBox>().Where(box => tick))
+                {
+                    box.Checked = true;
+                    Console.WriteLine("[outlook] ticked \"{0}\"", box.Text);
+                }
+
+                return answer;
+            })
+        {
+        }
+
+        /// <summary>Closes each dialog with the result that answer gives for it.</summary>
+        public DialogAnswerer(int delay, Func<Form, DialogResult> answer)
         {
             timer.Tick += (sender, e) =>
             {
@@ -95,27 +110,21 @@ namespace OutlookStandIn
                     }
                     else if (delay > 0 && since < DateTime.MaxValue && (DateTime.Now - since).TotalMilliseconds >= delay)
                     {
-                        foreach (var box in Controls(form).OfType<CheckBox>().Where(box => tick))
-                        {
-                            box.Checked = true;
-                            Console.WriteLine("[outlook] ticked \"{0}\"", box.Text);
-                        }
-
                         shown[form] = DateTime.MaxValue;
-                        Console.WriteLine("[outlook] answered {0}", answer);
-                        form.DialogResult = answer;
+                        form.DialogResult = answer(form);
+                        Console.WriteLine("[outlook] answered {0}", form.DialogResult);
                     }
                 }
             };
             timer.Start();
         }
 
-        private static IEnumerable<Control> Controls(Control parent)
+        public static IEnumerable<Control> Controls(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
 
-        private static string TextOf(Form form)
+        public static string TextOf(Form form)
         {
             // A message box draws its text itself (Mono keeps it in msgbox_text); other dialogs show it in controls.
             var field = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
