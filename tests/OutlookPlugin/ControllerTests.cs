@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using Evtenia.SafeGuard.LANVANIA_CppWrapper;
-using Microsoft.Win32;
 using OutlookStandIn;
 using SafeGuard.OutlookPlugin;
 using SafeGuard.OutlookPlugin.DataTypes;

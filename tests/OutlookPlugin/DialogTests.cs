@@ -13,7 +13,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using Evtenia.SafeGuard.LANVANIA_CppWrapper;
-using Microsoft.Win32;
 using OutlookStandIn;
 using SafeGuard.OutlookPlugin;
 using SafeGuard.OutlookPlugin.DataTypes;
