@@ -47,6 +47,8 @@ namespace Raldafen.SafeGuard.SGM_LogDotNet
 
         public void Dispose()
         {
+            if (pHandle != IntPtr.Zero)
+                CloseLog();
         }
 
         public uint LogMessage(uint uiEventID, string strAppID, params object[] strList)
@@ -118,8 +120,7 @@ namespace Raldafen.SafeGuard.SGM_LogDotNet
 
         public uint InitializeLog()
         {
-            LogInitialize();
-            return 0;
+            return LogInitialize();
         }
 
         public uint UnInitializeLog()

@@ -28,7 +28,7 @@ namespace Tests.SGM_LogDotNet
         }
 
         [Fact]
-        public void LogMessage_RejectsUnopenedLogAndInvalidArguments()
+        public void LogMessage_RejectsUnopenedLogAndInvalidArguments_AndDisposeClosesTheLog()
         {
             var log = new Raldafen.SafeGuard.SGM_LogDotNet.SGM_LogDotNet();
             Assert.Equal(30081u, log.LogMessage(1, "App", "x"));
@@ -38,6 +38,12 @@ namespace Tests.SGM_LogDotNet
             Assert.Throws<Exception>(() => log.LogMessage(1, ""));
             Assert.Throws<Exception>(() => log.LogMessage(1, null));
             log.CloseLog();
+            Assert.Equal(30081u, log.CloseLog());
+
+            using (log)
+            {
+                log.OpenLog();
+            }
             Assert.Equal(30081u, log.CloseLog());
         }
 
