@@ -332,9 +332,11 @@ namespace SafeGuard.OutlookPlugin
         {
             // The control's handle is created on the calling thread, so Invoke runs the action on
             // that thread and waits until it finishes.
-            var control = new Control();
-            control.CreateControl();
-            control.Invoke(new MethodInvoker(() => action(paramList)));
+            using (var control = new Control())
+            {
+                control.CreateControl();
+                control.Invoke(new MethodInvoker(() => action(paramList)));
+            }
         }
 
         private bool IsOutlook2016()

@@ -142,6 +142,7 @@ namespace Tests.OutlookPlugin
 
         [Theory]
         [InlineData("", "bob@corp.example")]
+        [InlineData("", "bob@")]
         [InlineData("corp.example", "bob@corp.example;carol@partner.example")]
         public void GetSendUnchanged_IsFalseWithoutInternalDomains_OrWithOneExternalRecipient(string domains, string to)
         {
@@ -165,6 +166,19 @@ namespace Tests.OutlookPlugin
             // Encryption makes the 1000 bytes larger than Outlook's 1 KB attachment limit.
             Assert.True(Send(OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.bin", new string('x', 1000)))));
             Assert.Equal(new[] { noKeyring ? Resources.ERROR_NO_KEYRING_MESSAGE : Resources.ERROR_ENCRYPTING_ATTACHMENTS_MESSAGE }, shown);
+        }
+
+        [Fact]
+        public void AttachmentWithoutAFileName_CancelsWithTheNotification_AndTheMailKeepsEveryAttachment()
+        {
+            settings.SetPolicy("InternalMailAction", 1);
+            var mail = OutlookHostHelper.Mail("Q3", OlBodyFormat.olFormatHTML, "bob@corp.example", Write("a.txt", "alpha"));
+            mail.AttachmentList.Add(new MailAttachment(mail, "notes/", "notes", Encoding.ASCII.GetBytes("beta"), 0));
+
+            Assert.True(Send(mail));
+
+            Assert.Equal(new[] { Resources.ERROR_ENCRYPTING_ATTACHMENTS_MESSAGE }, shown);
+            Assert.Equal(new[] { "a.txt", "notes/" }, mail.AttachmentList.Select(attachment => attachment.FileName));
         }
 
         [Theory]

@@ -32,7 +32,7 @@ namespace SafeGuard.OutlookPlugin.Configuration
         public IEnumerable<string> GetInternalMailDomains()
         {
             string domains = LANVANIACppWrapper.GetInstance().GetInternalMailDomains();
-            return domains.Split(',').Select(domain => domain.Trim()).ToList();
+            return domains.Split(',').Select(domain => domain.Trim()).Where(domain => domain.Length > 0).ToList();
         }
 
         public InternalMailAction GetInternalMailAction()

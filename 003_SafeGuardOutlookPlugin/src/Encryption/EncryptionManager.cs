@@ -154,8 +154,8 @@ namespace SafeGuard.OutlookPlugin.Encryption
                     string fileName = Path.GetFileName(attachment.FileName);
                     if (string.IsNullOrEmpty(fileName))
                     {
-                        trace.Trace(TraceLevel.Major, string.Format("Failed to get filename from attachment.FileName. Skipping this attachment!"));
-                        continue;
+                        trace.Trace(TraceLevel.Major, string.Format("Failed to get filename from attachment.FileName."));
+                        throw new Exception("Failed to get filename from attachment.FileName");
                     }
                     if (ContainsInvalidFileNameChars(fileName))
                     {
@@ -240,6 +240,7 @@ namespace SafeGuard.OutlookPlugin.Encryption
                 catch (Exception ex)
                 {
                     trace.Trace(TraceLevel.Minor, "failed to get content for attachment.", ex);
+                    throw;
                 }
             }
         }

@@ -40,19 +40,20 @@ namespace SafeGuard.OutlookPlugin.UI
 
             TraceFactory.GetTrace().Trace(TraceLevel.Info, "Showing Html5EncryptionDialog with " + def.ToString());
             bool defaultDecrypted = def == DialogDefault.Plain;
-            var decryptPlain = new SelectEncryptionMethods(defaultDecrypted, affectedAttachments, initializeEncryptionDialogType, affectedUnknownAttachments, new UiControlHelper.IsPasswordValidCallback(this.IsPasswordValid));
-
-            decryptPlain.ShowDialog();
-
-            if (decryptPlain.DialogResult == DialogResult.OK)
+            using (var decryptPlain = new SelectEncryptionMethods(defaultDecrypted, affectedAttachments, initializeEncryptionDialogType, affectedUnknownAttachments, new UiControlHelper.IsPasswordValidCallback(this.IsPasswordValid)))
             {
-                this.password = decryptPlain.Password;
-                this.status = decryptPlain.EncryptionStatus;
+                decryptPlain.ShowDialog();
 
-                return true;
+                if (decryptPlain.DialogResult == DialogResult.OK)
+                {
+                    this.password = decryptPlain.Password;
+                    this.status = decryptPlain.EncryptionStatus;
+
+                    return true;
+                }
+
+                return false;
             }
-
-            return false;
         }
 
         public bool ShowEncryptedNotification(EncryptionDialogType type, UiControlHelper.InitializeEncryptionDialog initDialogType, IEnumerable<DataTypes.AttachmentInfo> affectedAttachments, IEnumerable<DataTypes.AttachmentInfo> affectedUnknownAttachments = null)
@@ -114,6 +115,7 @@ namespace SafeGuard.OutlookPlugin.UI
                 }
 
             }
+            dialog.Dispose();
 
             TraceFactory.GetTrace().Trace(TraceLevel.Info, string.Format("Leaving ShowEncryptedNotification with Confirmed: {0}, status: {1}", result, status));
             return result;

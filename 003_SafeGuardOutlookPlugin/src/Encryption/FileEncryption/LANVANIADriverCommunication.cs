@@ -58,7 +58,7 @@ namespace SafeGuard.OutlookPlugin.Encryption.FileEncryption
 
         protected bool Equals(EncryptionKey other)
         {
-            return string.Equals(Guid, other.Guid);
+            return other != null && string.Equals(Guid, other.Guid);
         }
 
         public override bool Equals(object obj)

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using SafeGuard.OutlookPlugin.Wrapper.MailItem;
 namespace SafeGuard.OutlookPlugin.Wrapper.Attachment
@@ -223,7 +224,7 @@ namespace SafeGuard.OutlookPlugin.Wrapper.Attachment
                     return true;
                 }
 
-                if (contactExtensions.Contains(Path.GetExtension(this.FileName)))
+                if (contactExtensions.Contains(Path.GetExtension(this.FileName), StringComparer.OrdinalIgnoreCase))
                 {
                     return true;
                 }

@@ -130,7 +130,7 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
                     {
                         var filteredExtensions = new List<string> { ".vcf" };
 
-                        if (!filteredExtensions.Contains(Path.GetExtension(attachment.FileName)))
+                        if (!filteredExtensions.Contains(Path.GetExtension(attachment.FileName), StringComparer.OrdinalIgnoreCase))
                         {
                             // Don't add attachments linked to the body
                             var attContentID = attachment.ContentID;
@@ -337,8 +337,10 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
             {
                 this.CheckDisposed();
 
-                var inspector = this.mailItem.Resource.GetInspector.WithComCleanup();
-                return new Point(inspector.Resource.Left, inspector.Resource.Top);
+                using (var inspector = this.mailItem.Resource.GetInspector.WithComCleanup())
+                {
+                    return new Point(inspector.Resource.Left, inspector.Resource.Top);
+                }
             }
         }
 
@@ -351,8 +353,10 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
             {
                 this.CheckDisposed();
 
-                var inspector = this.mailItem.Resource.GetInspector.WithComCleanup();
-                return new Size(inspector.Resource.Width, inspector.Resource.Height);
+                using (var inspector = this.mailItem.Resource.GetInspector.WithComCleanup())
+                {
+                    return new Size(inspector.Resource.Width, inspector.Resource.Height);
+                }
             }
         }
 
@@ -362,7 +366,10 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
         public void CloseInspector(OlInspectorClose save)
         {
             this.CheckDisposed();
-            this.mailItem.Resource.GetInspector.WithComCleanup().Resource.Close(save);
+            using (var inspector = this.mailItem.Resource.GetInspector.WithComCleanup())
+            {
+                inspector.Resource.Close(save);
+            }
             this.mailItem.Resource.Delete();
         }
 
@@ -964,6 +971,11 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
                 {
                     this.mailItem.Dispose();
                     this.mailItem = null;
+                }
+
+                if (disposing)
+                {
+                    this.attachmentHandlerLock.Dispose();
                 }
 
                 this.disposed = true;
