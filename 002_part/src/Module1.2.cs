@@ -751,7 +751,9 @@ internal partial class Module1 {
 		ResetInstaller(self);
 		var installationStatus = InstallKeyProtector(self, KeyProtectorType.Enum.ExternalKey, KeyProtectorKind.ProtectorUsage.DataDecryption, KeyProtectorInstaller.OverwriteFlag.No, 0u, out installedKeyProtector, false, null);
 		if (KeyProtectorInstaller.InstallationStatus.Ok == installationStatus) {
-			Registry.LocalMachine.CreateSubKey("Software\\Raldafen\\SafeGuard Enterprise\\BitLockerPendingActions").SetValue("HardwareTestWorkaroundProtectorFileName", installedKeyProtector.ExternalKeyFileName);
+			using (RegistryKey pendingActions = Registry.LocalMachine.CreateSubKey("Software\\Raldafen\\SafeGuard Enterprise\\BitLockerPendingActions")) {
+				pendingActions.SetValue("HardwareTestWorkaroundProtectorFileName", installedKeyProtector.ExternalKeyFileName);
+			}
 		}
 		return installationStatus;
 	}

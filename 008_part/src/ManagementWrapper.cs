@@ -18,6 +18,9 @@ abstract class ManagementWrapper : IDisposable {
   }
 
   virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+    if (disposing) {
+      this.managementObject.Dispose();
+    }
   }
 
   public void Dispose() {

@@ -25,7 +25,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
         {
             for (int nCounter = 0; nCounter < m_list.Count; nCounter++)
             {
-                IntPtr ptr = new IntPtr((long)Convert.ToUInt64(m_list[nCounter]));
+                IntPtr ptr = new IntPtr((long)m_list[nCounter]);
 
                 Marshal.FreeHGlobal(ptr);
             }
