@@ -63,38 +63,39 @@ namespace SGTelemetryWinService.TelemetryEvents
                     if (inventoryKey != null)
                     {
                         // Registry keys created by tools are not transactions and have to be explicitly committed with Close()
-                        RegistryKey telemetryKey = Registry.LocalMachine.OpenSubKey(TelemetryRegistryKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
-
-                        // this value is created by the tools (LANVANIAState) to indicate that the event should be created.
-                        string createInstalledEventValue = (string)telemetryKey.GetValue(LanvaniaInstalledEvent, null);
-                        if (createInstalledEventValue == null)
+                        using (RegistryKey telemetryKey = Registry.LocalMachine.OpenSubKey(TelemetryRegistryKey, RegistryKeyPermissionCheck.ReadWriteSubTree))
                         {
-                            return telemetryProperties;
-                        }
-
-                        var installedVerision = createInstalledEventValue.ToString();
-                        telemetryProperties[PropertyLanvaniaInstalledVersion] = installedVerision;
-
-                        // remove the indicator value
-                        telemetryKey.DeleteValue(LanvaniaInstalledEvent);
-
-                        var sb = new StringBuilder();
-                        string[] telemetryProductFeatureNames = inventoryKey.GetValueNames();
-                        foreach (string featureName in telemetryProductFeatureNames)
-                        {
-                            if (TelemetryProductFeatureNameMap.ContainsKey(featureName))
+                            // this value is created by the tools (LANVANIAState) to indicate that the event should be created.
+                            string createInstalledEventValue = (string)telemetryKey.GetValue(LanvaniaInstalledEvent, null);
+                            if (createInstalledEventValue == null)
                             {
-                                sb.Append(TelemetryProductFeatureNameMap[featureName]);
-                                sb.Append(", ");
+                                return telemetryProperties;
                             }
-                        }
+
+                            var installedVerision = createInstalledEventValue.ToString();
+                            telemetryProperties[PropertyLanvaniaInstalledVersion] = installedVerision;
+
+                            // remove the indicator value
+                            telemetryKey.DeleteValue(LanvaniaInstalledEvent);
+
+                            var sb = new StringBuilder();
+                            string[] telemetryProductFeatureNames = inventoryKey.GetValueNames();
+                            foreach (string featureName in telemetryProductFeatureNames)
+                            {
+                                if (TelemetryProductFeatureNameMap.ContainsKey(featureName))
+                                {
+                                    sb.Append(TelemetryProductFeatureNameMap[featureName]);
+                                    sb.Append(", ");
+                                }
+                            }
                         
-                        if (sb.Length >= 2)
-                        {
-                            sb.Remove(sb.Length - 2, 2); // remove the last ", "   
-                        }
+                            if (sb.Length >= 2)
+                            {
+                                sb.Remove(sb.Length - 2, 2); // remove the last ", "   
+                            }
                         
-                        telemetryProperties[PropertyInstalledModules] = sb.ToString();
+                            telemetryProperties[PropertyInstalledModules] = sb.ToString();
+                        }
                     }
                 }
             }
