@@ -3,7 +3,7 @@
  * Windows host, and Mono's own class throws from its constructor. It does WMI's part for the volume
  * change query: after Start it reads the names of the drives present every second and, when the set
  * changes (a drive mounted or removed), raises EventArrived on the thread that called Start, through
- * its SynchronizationContext when it has one. It stops when the handler's component is disposed.
+ * its SynchronizationContext when it has one, until Stop.
  */
 namespace System.Management
 {
@@ -18,7 +18,7 @@ namespace System.Management
     {
     }
 
-    internal class ManagementEventWatcher
+    internal class ManagementEventWatcher : Component
     {
         private const int PollMilliseconds = 1000;
         private SynchronizationContext context;
@@ -36,10 +36,12 @@ namespace System.Management
             context = SynchronizationContext.Current;
             volumes = Volumes();
             timer = new Timer(Poll, null, PollMilliseconds, Timeout.Infinite);
-            if (EventArrived?.Target is IComponent component)
-            {
-                component.Disposed += (sender, e) => timer.Dispose();
-            }
+        }
+
+        public void Stop()
+        {
+            EventArrived = null;
+            timer.Dispose();
         }
 
         private static string[] Volumes() => DriveInfo.GetDrives().Select(drive => drive.Name).OrderBy(name => name).ToArray();
@@ -65,7 +67,7 @@ namespace System.Management
             }
             catch (Exception)
             {
-                // The thread or the form that the events went to is gone (or the timer is disposed): stop watching.
+                // The thread that the events went to is gone, or Stop disposed the timer: stop watching.
                 timer.Dispose();
             }
         }

@@ -146,6 +146,11 @@ namespace BitLockerPinSetter
 
         private void Cleanup()
         {
+            if (eventWatcherVolume != null)
+            {
+                eventWatcherVolume.Stop();
+                eventWatcherVolume.Dispose();
+            }
             if (components != null)
             {
                 components.Dispose();
