@@ -343,7 +343,7 @@ namespace Html5Encrypt
 						encryptionArguments.Password = this.passwordBox.SecurePassword.Copy();
 						this.encryptionBackgroundWorker.RunWorkerAsync(encryptionArguments);
 					}
-					this.passwordBox.SecurePassword.Clear();
+					this.passwordBox.Clear();
 				}
 				else
 				{
