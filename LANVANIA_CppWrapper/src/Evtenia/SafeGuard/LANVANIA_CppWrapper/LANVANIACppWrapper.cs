@@ -37,11 +37,7 @@ namespace Evtenia.SafeGuard.LANVANIA_CppWrapper
         {
             if (instance != null)
             {
-                IDisposable wrapper = instance;
-                if (wrapper != null)
-                {
-                    wrapper.Dispose();
-                }
+                instance.Dispose();
                 instance = null;
             }
         }
@@ -60,12 +56,9 @@ namespace Evtenia.SafeGuard.LANVANIA_CppWrapper
             subject = SecurityElement.Escape(subject);
             attachments = SecurityElement.Escape(attachments);
             encType = SecurityElement.Escape(encType);
-            object[] values = new object[] { sender, subject, encType };
-            logNet.LogMessage(0x5dc, "SGMailPlugin", values);
-            object[] objArray2 = new object[] { sender, subject, attachments, encType };
-            logNet.LogMessage(0x5e3, "SGMailPlugin", objArray2);
-            object[] objArray3 = new object[] { sender, to, subject, attachments, encType };
-            logNet.LogMessage(0x5e4, "SGMailPlugin", objArray3);
+            logNet.LogMessage(0x5dc, "SGMailPlugin", new object[] { sender, subject, encType });
+            logNet.LogMessage(0x5e3, "SGMailPlugin", new object[] { sender, subject, attachments, encType });
+            logNet.LogMessage(0x5e4, "SGMailPlugin", new object[] { sender, to, subject, attachments, encType });
             logNet.CloseLog();
             logNet.UnInitializeLog();
         }
