@@ -90,8 +90,7 @@ namespace msclr.interop
 
         public unsafe UnmanagedString(char** _to_object, string _from_object)
         {
-            IntPtr ptr = Marshal.StringToHGlobalUni(_from_object);
-            this._ip = ptr;
+            this._ip = Marshal.StringToHGlobalUni(_from_object);
             *_to_object = (char*)this._ip.ToPointer();
         }
 
