@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
 
-internal class Module1
+internal partial class Module1
 {
   internal static unsafe void bhe(std._Bool_struct* self)
   {
