@@ -113,16 +113,16 @@ internal partial class Module1
 	internal unsafe static void cmm(NativeKeyData* _This)
 	{
 		NativeKeyData* keyData = (NativeKeyData*)((byte*)_This + 8);
-		bht(cmx((nx*)keyData).ID, (dt*)((byte*)_This + 12));
-		bht(cmx((nx*)keyData).FriendlyName, (dt*)((byte*)_This + 40));
+		CopyToWideString(cmx((nx*)keyData).ID, (dt*)((byte*)_This + 12));
+		CopyToWideString(cmx((nx*)keyData).FriendlyName, (dt*)((byte*)_This + 40));
 		try
 		{
-			bht(cmx((nx*)keyData).NumericalPassword, (dt*)((byte*)_This + 68));
+			CopyToWideString(cmx((nx*)keyData).NumericalPassword, (dt*)((byte*)_This + 68));
 		}
 		catch (ExternalException)
 		{
 		}
-		bht(cmx((nx*)((byte*)_This + 8)).ExternalKeyFileName, (dt*)((byte*)_This + 96));
+		CopyToWideString(cmx((nx*)((byte*)_This + 8)).ExternalKeyFileName, (dt*)((byte*)_This + 96));
 	}
 
 	internal unsafe static KeyProtectorType.Enum cmn(NativeKeyData* pNativeKeyData)
@@ -312,9 +312,9 @@ internal partial class Module1
 	internal unsafe static void cnp(NativeReadOnlyVolume* _This)
 	{
 		NativeReadOnlyVolume* volume = (NativeReadOnlyVolume*)((byte*)_This + 8);
-		bht(cod((oc*)volume).DeviceID, (dt*)((byte*)_This + 12));
-		bht(cod((oc*)volume).PersistentVolumeID, (dt*)((byte*)_This + 40));
-		bht(cod((oc*)volume).DriveLetter, (dt*)((byte*)_This + 68));
+		CopyToWideString(cod((oc*)volume).DeviceID, (dt*)((byte*)_This + 12));
+		CopyToWideString(cod((oc*)volume).PersistentVolumeID, (dt*)((byte*)_This + 40));
+		CopyToWideString(cod((oc*)volume).DriveLetter, (dt*)((byte*)_This + 68));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

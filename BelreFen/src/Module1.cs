@@ -14,7 +14,7 @@ internal partial class Module1
   {
   }
 
-  internal static unsafe int bhh(char* _First1, char* _First2, uint _Count)
+  internal static unsafe int CompareChars(char* _First1, char* _First2, uint _Count)
   {
     char* left;
     char* right;
@@ -41,7 +41,7 @@ internal partial class Module1
     return 0;
   }
 
-  internal static unsafe char* bhi(char* _First1, char* _First2, uint _Count)
+  internal static unsafe char* MoveChars(char* _First1, char* _First2, uint _Count)
   {
     return (char*) Module1.memmove(_First1, _First2, _Count << 1);
   }
@@ -123,16 +123,16 @@ internal partial class Module1
   }
 
   [SpecialName]
-  internal static unsafe std.dt* bjg(std.dt* self, std.dt* _Right)
+  internal static unsafe std.dt* ConstructString(std.dt* self, std.dt* _Right)
   {
     *(int*) ((IntPtr) self + 20) = 7;
     *(int*) ((IntPtr) self + 16) = 0;
     *(short*) self = (short) 0;
-    Module1.bld(self, _Right, 0U, uint.MaxValue);
+    Module1.Assign(self, _Right, 0U, uint.MaxValue);
     return self;
   }
 
-  internal static unsafe std.dt* bjg(std.dt* self)
+  internal static unsafe std.dt* ConstructString(std.dt* self)
   {
     *(int*) ((IntPtr) self + 20) = 7;
     *(int*) ((IntPtr) self + 16) = 0;
@@ -140,7 +140,7 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe std.dt* bjg(std.dt* self, char* _Ptr)
+  internal static unsafe std.dt* ConstructString(std.dt* self, char* _Ptr)
   {
     *(int*) ((IntPtr) self + 20) = 7;
     *(int*) ((IntPtr) self + 16) = 0;
@@ -155,16 +155,16 @@ internal partial class Module1
       while ((int) *(short*) charPtr != 0);
     }
     uint _Count = (uint) ((nint) charPtr - (nint) _Ptr >> 1);
-    Module1.bld(self, _Ptr, _Count);
+    Module1.Assign(self, _Ptr, _Count);
     return self;
   }
 
-  internal static unsafe std.dt* bjh(std.dt* self, std.dt* _Right)
+  internal static unsafe std.dt* AssignString(std.dt* self, std.dt* _Right)
   {
-    return Module1.bld(self, _Right);
+    return Module1.Assign(self, _Right);
   }
 
-  internal static unsafe void bji(std.dt* self)
+  internal static unsafe void DestroyString(std.dt* self)
   {
     if (8U <= (uint) *(int*) ((IntPtr) self + 20))
       Module1.delete((void*) *(int*) self);
@@ -173,12 +173,12 @@ internal partial class Module1
     *(short*) self = (short) 0;
   }
 
-  internal static unsafe std.dt* dow(std.dt* self, std.dt* _Right)
+  internal static unsafe std.dt* CopyAssignString(std.dt* self, std.dt* _Right)
   {
-    return Module1.bld(self, _Right, 0U, uint.MaxValue);
+    return Module1.Assign(self, _Right, 0U, uint.MaxValue);
   }
 
-  internal static unsafe std.dt* bjh(std.dt* self, char* _Ptr)
+  internal static unsafe std.dt* AssignString(std.dt* self, char* _Ptr)
   {
     char* charPtr = _Ptr;
     if ((int) *(short*) _Ptr != 0)
@@ -190,10 +190,10 @@ internal partial class Module1
       while ((int) *(short*) charPtr != 0);
     }
     uint _Count = (uint) ((nint) charPtr - (nint) _Ptr >> 1);
-    return Module1.bld(self, _Ptr, _Count);
+    return Module1.Assign(self, _Ptr, _Count);
   }
 
-  internal static unsafe char* bjj(std.dt* self, uint _Off)
+  internal static unsafe char* CharAt(std.dt* self, uint _Off)
   {
     char* offset;
     if (8U <= (uint) *(int*) ((IntPtr) self + 20))
@@ -203,7 +203,7 @@ internal partial class Module1
     return (char*) ((int) (_Off * 2U) + (nint) offset);
   }
 
-  internal static unsafe int bjl(std.dt* self, std.dt* _Right)
+  internal static unsafe int CompareString(std.dt* self, std.dt* _Right)
   {
     uint offset = (uint) *(int*) ((IntPtr) _Right + 16);
     char* _Ptr;
@@ -211,10 +211,10 @@ internal partial class Module1
       _Ptr = (char*) *(int*) _Right;
     else
       _Ptr = (char*) _Right;
-    return Module1.bjl(self, 0U, (uint) *(int*) ((IntPtr) self + 16), _Ptr, offset);
+    return Module1.CompareString(self, 0U, (uint) *(int*) ((IntPtr) self + 16), _Ptr, offset);
   }
 
-  internal static unsafe int bjl(std.dt* self, char* _Ptr)
+  internal static unsafe int CompareString(std.dt* self, char* _Ptr)
   {
     char* charPtr = _Ptr;
     if ((int) *(short*) _Ptr != 0)
@@ -226,7 +226,7 @@ internal partial class Module1
       while ((int) *(short*) charPtr != 0);
     }
     uint offset = (uint) ((nint) charPtr - (nint) _Ptr >> 1);
-    return Module1.bjl(self, 0U, (uint) *(int*) ((IntPtr) self + 16), _Ptr, offset);
+    return Module1.CompareString(self, 0U, (uint) *(int*) ((IntPtr) self + 16), _Ptr, offset);
   }
 
   internal static unsafe void bjn(std.el* self)
@@ -465,7 +465,7 @@ internal partial class Module1
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
 
-  internal static unsafe std.eu* bkt(std.eu* self)
+  internal static unsafe std.eu* ConstructStringVector(std.eu* self)
   {
     int num = 0;
     *(int*) self = num;
@@ -474,12 +474,12 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe void bku(std.eu* self)
+  internal static unsafe void DestroyStringVector(std.eu* self)
   {
-    Module1.bme(self);
+    Module1.TidyStringVector(self);
   }
 
-  internal static unsafe void bkv(std.eu* self, std.dt* _Val)
+  internal static unsafe void PushBackString(std.eu* self, std.dt* _Val)
   {
     void* ptr;
     uint num = (uint) *(int*) ((IntPtr) self + 4);
@@ -504,7 +504,7 @@ internal partial class Module1
           *(int*) ((IntPtr) pdtEntry3 + 20) = 7;
           *(int*) ((IntPtr) pdtEntry3 + 16) = 0;
           *(short*) pdtEntry3 = (short) 0;
-          Module1.bld(pdtEntry3, pdtEntry2, 0U, uint.MaxValue);
+          Module1.Assign(pdtEntry3, pdtEntry2, 0U, uint.MaxValue);
           flag2 = true;
         }
       }
@@ -533,7 +533,7 @@ internal partial class Module1
           *(int*) ((IntPtr) ptr + 20) = 7;
           *(int*) ((IntPtr) ptr + 16) = 0;
           *(short*) ptr = (short) 0;
-          Module1.bld((std.dt*) ptr, _Val, 0U, uint.MaxValue);
+          Module1.Assign((std.dt*) ptr, _Val, 0U, uint.MaxValue);
           flag3 = true;
         }
       }
@@ -582,7 +582,7 @@ internal partial class Module1
     return *(int*) self == *(int*) ((IntPtr) self + 4);
   }
 
-  internal static unsafe std.dt* bld(std.dt* self, std.dt* _Right)
+  internal static unsafe std.dt* Assign(std.dt* self, std.dt* _Right)
   {
     if (self != _Right)
     {
@@ -619,13 +619,13 @@ internal partial class Module1
     return (char*) ((int) (_Off * 2U) + (nint) offset);
   }
 
-  internal static unsafe void blf(std.dt* self, uint _Newsize)
+  internal static unsafe void Resize(std.dt* self, uint _Newsize)
   {
     uint num = (uint) *(int*) ((IntPtr) self + 16);
     if (_Newsize <= num)
-      Module1.bmk(self, _Newsize, uint.MaxValue);
+      Module1.Erase(self, _Newsize, uint.MaxValue);
     else
-      Module1.ble(self, _Newsize - num, '\0');
+      Module1.Append(self, _Newsize - num, '\0');
   }
 
   internal static unsafe void blh(std.ez* self, char* _Ptr, uint count)
@@ -764,7 +764,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe void bme(std.eu* self)
+  internal static unsafe void TidyStringVector(std.eu* self)
   {
     if (*(int*) self != 0)
     {
@@ -825,7 +825,7 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe void bml(
+  internal static unsafe void FillChars(
     std.dt* self,
     uint _Off,
     uint _Count,
@@ -854,7 +854,7 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe void bmm(std.dt* self, uint _Newsize)
+  internal static unsafe void SetLength(std.dt* self, uint _Newsize)
   {
     *(int*) ((IntPtr) self + 16) = (int) _Newsize;
     char* charPtr = (char*) (8U <= (uint) *(int*) ((IntPtr) self + 20) ? (void*) *(int*) self : (void*) self);
@@ -862,7 +862,7 @@ internal partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool bmo(std.dt* self, char* _Ptr)
+  internal static unsafe bool PointsIntoString(std.dt* self, char* _Ptr)
   {
     if ((IntPtr) _Ptr != IntPtr.Zero)
     {
@@ -878,7 +878,7 @@ internal partial class Module1
     return false;
   }
 
-  internal static unsafe void bmq(std.fh* self, std.dt* _Ptr, uint count)
+  internal static unsafe void DeallocateStrings(std.fh* self, std.dt* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -931,7 +931,7 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe void bnj(std.eu* self, std.dt* _First, std.dt* _Last)
+  internal static unsafe void DestroyStrings(std.eu* self, std.dt* _First, std.dt* _Last)
   {
     std.dt* dtPtr = _First;
     if (_First != _Last)
