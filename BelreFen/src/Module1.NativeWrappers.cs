@@ -170,7 +170,7 @@ internal partial class Module1
 	{
 		if (*(int*)_This != 0)
 		{
-			dgf((_Container_base0*)_This);
+			OrphanAll((_Container_base0*)_This);
 			delete(*(int*)_This);
 		}
 		*(int*)_This = 0;
@@ -186,7 +186,7 @@ internal partial class Module1
 			int index = ((int)_Val - *(int*)_This) >> 2;
 			if ((int)end == *(int*)((byte*)_This + 8))
 			{
-				cnc(_This, 1u);
+				EnsureCapacity(_This, 1u);
 			}
 			TpmValidationLevel.Enum* source = (TpmValidationLevel.Enum*)(index * 4 + *(int*)_This);
 			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
@@ -212,7 +212,7 @@ internal partial class Module1
 		{
 			if ((int)end == *(int*)((byte*)_This + 8))
 			{
-				cnc(_This, 1u);
+				EnsureCapacity(_This, 1u);
 			}
 			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
 			bool constructed = false;
@@ -248,7 +248,7 @@ internal partial class Module1
 			int index = ((int)_Val - *(int*)_This) >> 2;
 			if ((int)end == *(int*)((byte*)_This + 8))
 			{
-				cnc(_This, 1u);
+				EnsureCapacity(_This, 1u);
 			}
 			TpmValidationLevel.Enum* source = (TpmValidationLevel.Enum*)(index * 4 + *(int*)_This);
 			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
@@ -274,7 +274,7 @@ internal partial class Module1
 		{
 			if ((int)end == *(int*)((byte*)_This + 8))
 			{
-				cnc(_This, 1u);
+				EnsureCapacity(_This, 1u);
 			}
 			TpmValidationLevel.Enum* dest = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
 			bool constructed = false;
@@ -396,18 +396,18 @@ internal partial class Module1
 			uint index = (uint)(((int)_Val - *(int*)_This) >> 3);
 			if ((int)end == *(int*)((byte*)_This + 8))
 			{
-				cbj(_This, 1u);
+				EnsureCapacity(_This, 1u);
 			}
-			cof((ka*)((byte*)_This + 12), *(int*)((byte*)_This + 4), (int)(index * 8u) + *(int*)_This);
+			ConstructCopy((ka*)((byte*)_This + 12), *(int*)((byte*)_This + 4), (int)(index * 8u) + *(int*)_This);
 			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 8;
 		}
 		else
 		{
 			if ((int)end == *(int*)((byte*)_This + 8))
 			{
-				cbj(_This, 1u);
+				EnsureCapacity(_This, 1u);
 			}
-			cog((ka*)((byte*)_This + 12), *(int*)((byte*)_This + 4), _Val);
+			Construct((ka*)((byte*)_This + 12), *(int*)((byte*)_This + 4), _Val);
 			*(int*)((byte*)_This + 4) = *(int*)((byte*)_This + 4) + 8;
 		}
 	}
@@ -426,7 +426,7 @@ internal partial class Module1
 	{
 		if (_This != _Right)
 		{
-			dgf((_Container_base0*)_This);
+			OrphanAll((_Container_base0*)_This);
 			int rightEnd = *(int*)((byte*)_Right + 4);
 			int rightBegin = *(int*)_Right;
 			int count = (rightEnd - rightBegin) >> 2;
@@ -472,7 +472,7 @@ internal partial class Module1
 	{
 		if (_This != _Right)
 		{
-			dgf((_Container_base0*)_This);
+			OrphanAll((_Container_base0*)_This);
 			int rightEnd = *(int*)((byte*)_Right + 4);
 			int rightBegin = *(int*)_Right;
 			int count = (rightEnd - rightBegin) >> 2;

@@ -233,7 +233,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       Module1.delete((void*) *(int*) self);
     }
     int num1 = 0;
@@ -286,15 +286,15 @@ internal partial class Module1
     {
       uint offset = (uint) ((nint) _Val - *(int*) self >> 3);
       if ((int) num == *(int*) ((IntPtr) self + 8))
-        Module1.blm(self, 1U);
-      Module1.bpo((std.fa*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), (int) (offset * 8U) + *(int*) self);
+        Module1.EnsureCapacity(self, 1U);
+      Module1.ConstructCopy((std.fa*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), (int) (offset * 8U) + *(int*) self);
       *(int*) ((IntPtr) self + 4) = *(int*) ((IntPtr) self + 4) + 8;
     }
     else
     {
       if ((int) num == *(int*) ((IntPtr) self + 8))
-        Module1.blm(self, 1U);
-      Module1.bpp((std.fa*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), _Val);
+        Module1.EnsureCapacity(self, 1U);
+      Module1.Construct((std.fa*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), _Val);
       *(int*) ((IntPtr) self + 4) = *(int*) ((IntPtr) self + 4) + 8;
     }
   }
@@ -324,7 +324,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       Module1.delete((void*) *(int*) self);
     }
     int num1 = 0;
@@ -337,7 +337,7 @@ internal partial class Module1
   {
     if (self != _Right)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       int rightEnd = *(int*) ((IntPtr) _Right + 4);
       char* charPtr1 = (char*) *(int*) _Right;
       int num1 = rightEnd - (int) charPtr1 >> 1;
@@ -441,15 +441,15 @@ internal partial class Module1
     {
       uint offset = (uint) ((nint) _Val - *(int*) self >> 3);
       if ((int) num == *(int*) ((IntPtr) self + 8))
-        Module1.bmb(self, 1U);
-      Module1.bpv((std.fd*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), (int) (offset * 8U) + *(int*) self);
+        Module1.EnsureCapacity(self, 1U);
+      Module1.ConstructCopy((std.fd*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), (int) (offset * 8U) + *(int*) self);
       *(int*) ((IntPtr) self + 4) = *(int*) ((IntPtr) self + 4) + 8;
     }
     else
     {
       if ((int) num == *(int*) ((IntPtr) self + 8))
-        Module1.bmb(self, 1U);
-      Module1.bpw((std.fd*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), _Val);
+        Module1.EnsureCapacity(self, 1U);
+      Module1.Construct((std.fd*) ((IntPtr) self + 12), *(int*) ((IntPtr) self + 4), _Val);
       *(int*) ((IntPtr) self + 4) = *(int*) ((IntPtr) self + 4) + 8;
     }
   }
@@ -488,7 +488,7 @@ internal partial class Module1
     {
       nint num1 = ((nint) _Val - *(int*) self) / 28;
       if ((int) num == *(int*) ((IntPtr) self + 8))
-        Module1.bmd(self, 1U);
+        Module1.EnsureCapacity(self, 1U);
       std.dt* pdtEntry2 = (std.dt*) (num1 * 28 + *(int*) self);
       std.dt* pdtEntry3 = (std.dt*) *(int*) ((IntPtr) self + 4);
       void* pVoid1 = (void*) pdtEntry3;
@@ -518,7 +518,7 @@ internal partial class Module1
     else
     {
       if ((int) num == *(int*) ((IntPtr) self + 8))
-        Module1.bmd(self, 1U);
+        Module1.EnsureCapacity(self, 1U);
       ptr = (void*) *(int*) ((IntPtr) self + 4);
       std.dt* pVoid2 = (std.dt*) ptr;
       bool flag3 = false;
@@ -642,14 +642,14 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       boost.dw* entryPtr = (boost.dw*) *(int*) self;
       boost.dw* endPtr = (boost.dw*) *(int*) ((IntPtr) self + 4);
       if (entryPtr != endPtr)
       {
         do
         {
-          Module1.biv(entryPtr);
+          Module1.DestroySharedPointer(entryPtr);
           entryPtr = (boost.dw*) ((IntPtr) entryPtr + 8);
         }
         while (entryPtr != endPtr);
@@ -666,7 +666,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       Module1.delete((void*) *(int*) self);
     }
     int num1 = 0;
@@ -679,7 +679,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       boost.fq* fqPtr1 = (boost.fq*) *(int*) self;
       boost.fq* fqPtr2 = (boost.fq*) *(int*) ((IntPtr) self + 4);
       if (fqPtr1 != fqPtr2)
@@ -703,7 +703,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       boost.fz* fzPtr1 = (boost.fz*) *(int*) self;
       boost.fz* fzPtr2 = (boost.fz*) *(int*) ((IntPtr) self + 4);
       if (fzPtr1 != fzPtr2)
@@ -744,7 +744,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       boost.dv* entryPtr = (boost.dv*) *(int*) self;
       boost.dv* endPtr = (boost.dv*) *(int*) ((IntPtr) self + 4);
       if (entryPtr != endPtr)
@@ -768,7 +768,7 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       std.dt* dtPtr1 = (std.dt*) *(int*) self;
       std.dt* dtPtr2 = (std.dt*) *(int*) ((IntPtr) self + 4);
       if (dtPtr1 != dtPtr2)
@@ -800,14 +800,14 @@ internal partial class Module1
   {
     if (*(int*) self != 0)
     {
-      Module1.dgf((std._Container_base0*) self);
+      Module1.OrphanAll((std._Container_base0*) self);
       boost.ee* entryPtr = (boost.ee*) *(int*) self;
       boost.ee* endPtr = (boost.ee*) *(int*) ((IntPtr) self + 4);
       if (entryPtr != endPtr)
       {
         do
         {
-          Module1.bjb(entryPtr);
+          Module1.DestroySharedPointer(entryPtr);
           entryPtr = (boost.ee*) ((IntPtr) entryPtr + 8);
         }
         while (entryPtr != endPtr);
