@@ -514,59 +514,59 @@ internal partial class Module1
 		return _This;
 	}
 
-	internal unsafe static void cpo(op* __unnamed000)
+	internal unsafe static void FreeHeadNode(op* __unnamed000)
 	{
 		delete(*(int*)((byte*)__unnamed000 + 4));
 	}
 
-	internal unsafe static oi* cpu(oq._Node* _Pnode)
+	internal unsafe static oi* GetNodeValue(oq._Node* _Pnode)
 	{
 		return (oi*)((byte*)_Pnode + 12);
 	}
 
-	internal unsafe static void cpv(ou* __unnamed000, oq._Node* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateNode(ou* __unnamed000, oq._Node* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
 
-	internal unsafe static oq._Node** cpw(oj* _This)
+	internal unsafe static oq._Node** GetRootReference(oj* _This)
 	{
 		return (oq._Node**)(*(int*)((byte*)_This + 4) + 4);
 	}
 
-	internal unsafe static sbyte* cpx(oq._Node* _Pnode)
+	internal unsafe static sbyte* GetColor(oq._Node* _Pnode)
 	{
 		return (sbyte*)((byte*)_Pnode + 92);
 	}
 
-	internal unsafe static sbyte* cpy(oq._Node* _Pnode)
+	internal unsafe static sbyte* GetIsNil(oq._Node* _Pnode)
 	{
 		return (sbyte*)((byte*)_Pnode + 93);
 	}
 
-	internal unsafe static oq._Node** cpz(oq._Node* _Pnode)
+	internal unsafe static oq._Node** GetLeft(oq._Node* _Pnode)
 	{
 		return (oq._Node**)_Pnode;
 	}
 
-	internal unsafe static oq._Node** cqa(oq._Node* _Pnode)
+	internal unsafe static oq._Node** GetParent(oq._Node* _Pnode)
 	{
 		return (oq._Node**)((byte*)_Pnode + 4);
 	}
 
-	internal unsafe static oq._Node** cqb(oq._Node* _Pnode)
+	internal unsafe static oq._Node** GetRight(oq._Node* _Pnode)
 	{
 		return (oq._Node**)((byte*)_Pnode + 8);
 	}
 
-	internal unsafe static void cqc(oj* _This, oq._Node* _Rootnode)
+	internal unsafe static void EraseSubtree(oj* _This, oq._Node* _Rootnode)
 	{
 		oq._Node* node = _Rootnode;
 		if (*((sbyte*)_Rootnode + 93) == 0)
 		{
 			do
 			{
-				cqc(_This, *(oq._Node**)((byte*)node + 8));
+				EraseSubtree(_This, *(oq._Node**)((byte*)node + 8));
 				node = *(oq._Node**)node;
 				oi* value = (oi*)((byte*)_Rootnode + 12);
 				crf((PolicyDiskInfo*)((byte*)value + 4));

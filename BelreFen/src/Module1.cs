@@ -454,13 +454,13 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe boost.dw* bkr(std.cg* self)
+  internal static unsafe boost.dw* Dereference(std.cg* self)
   {
     return (boost.dw*) *(int*) self;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool bks(std.cg* self, std.cg* _Right)
+  internal static unsafe bool IteratorsDiffer(std.cg* self, std.cg* _Right)
   {
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
@@ -633,7 +633,7 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe void bll(std.fj* self)
+  internal static unsafe void FreeHeadNode(std.fj* self)
   {
     Module1.delete((void*) *(int*) ((IntPtr) self + 4));
   }
@@ -723,7 +723,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe void blw(std.fl* self)
+  internal static unsafe void FreeBuffer(std.fl* self)
   {
     Module1.delete((void*) *(int*) self);
   }
@@ -883,13 +883,13 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe std.fv* bms(std.em* self, std.fv* result)
+  internal static unsafe std.fv* End(std.em* self, std.fv* result)
   {
     *(int*) result = *(int*) ((IntPtr) self + 4);
     return result;
   }
 
-  internal static unsafe void bmw(std.fw* self, std.fx._Node* _Ptr, uint count)
+  internal static unsafe void DeallocateNode(std.fw* self, std.fx._Node* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -904,19 +904,19 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe char* bna(std.da* self)
+  internal static unsafe char* Dereference(std.da* self)
   {
     return (char*) *(int*) self;
   }
 
-  internal static unsafe std.da* bnb(std.da* self)
+  internal static unsafe std.da* Increment(std.da* self)
   {
     *(int*) self += 2;
     return self;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool bnc(std.da* self, std.da* _Right)
+  internal static unsafe bool IteratorsDiffer(std.da* self, std.da* _Right)
   {
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
@@ -926,7 +926,7 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe void bng(std.gb* self, std.ga._Node* _Ptr, uint count)
+  internal static unsafe void DeallocateNode(std.gb* self, std.ga._Node* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -950,7 +950,7 @@ internal partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool bnk(std.cj* self, std.cj* _Right)
+  internal static unsafe bool IteratorsDiffer(std.cj* self, std.cj* _Right)
   {
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
@@ -960,61 +960,61 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe std.fx._Node** bnp(std.em* self)
+  internal static unsafe std.fx._Node** GetRightmostReference(std.em* self)
   {
     return (std.fx._Node**) (*(int*) ((IntPtr) self + 4) + 8);
   }
 
-  internal static unsafe std.fx._Node** bnq(std.em* self)
+  internal static unsafe std.fx._Node** GetRootReference(std.em* self)
   {
     return (std.fx._Node**) (*(int*) ((IntPtr) self + 4) + 4);
   }
 
-  internal static unsafe sbyte* bnr(std.fx._Node* _Pnode)
+  internal static unsafe sbyte* GetColor(std.fx._Node* _Pnode)
   {
     return (sbyte*) ((IntPtr) _Pnode + 44);
   }
 
-  internal static unsafe sbyte* bns(std.fx._Node* _Pnode)
+  internal static unsafe sbyte* GetIsNil(std.fx._Node* _Pnode)
   {
     return (sbyte*) ((IntPtr) _Pnode + 45);
   }
 
-  internal static unsafe std.fx._Node** bnt(std.fx._Node* _Pnode)
+  internal static unsafe std.fx._Node** GetLeft(std.fx._Node* _Pnode)
   {
     return (std.fx._Node**) _Pnode;
   }
 
-  internal static unsafe std.fx._Node** bnu(std.fx._Node* _Pnode)
+  internal static unsafe std.fx._Node** GetParent(std.fx._Node* _Pnode)
   {
     return (std.fx._Node**) ((IntPtr) _Pnode + 4);
   }
 
-  internal static unsafe std.fx._Node** bnv(std.fx._Node* _Pnode)
+  internal static unsafe std.fx._Node** GetRight(std.fx._Node* _Pnode)
   {
     return (std.fx._Node**) ((IntPtr) _Pnode + 8);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool bnz(std.cw* self, std.cw* _Right)
+  internal static unsafe bool IteratorsDiffer(std.cw* self, std.cw* _Right)
   {
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool boa(std.cz* self, std.cz* _Right)
+  internal static unsafe bool IteratorsEqual(std.cz* self, std.cz* _Right)
   {
     return *(int*) self == *(int*) _Right;
   }
 
-  internal static unsafe void boc(std.em* self, std.fx._Node* _Rootnode)
+  internal static unsafe void EraseSubtree(std.em* self, std.fx._Node* _Rootnode)
   {
     if (*(sbyte*) ((IntPtr) _Rootnode + 45) == (sbyte) 0)
     {
       std.fx._Node* pnode = _Rootnode;
       do
       {
-        Module1.boc(self, (std.fx._Node*) *(int*) ((IntPtr) pnode + 8));
+        Module1.EraseSubtree(self, (std.fx._Node*) *(int*) ((IntPtr) pnode + 8));
         pnode = (std.fx._Node*) *(int*) pnode;
         std.dt* dtPtr = (std.dt*) ((IntPtr) ((std.gd*) ((IntPtr) _Rootnode + 12)) + 4);
         if (8U <= (uint) *(int*) ((IntPtr) dtPtr + 20))
@@ -1029,18 +1029,18 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe std.gd* bof(std.fx._Node* _Pnode)
+  internal static unsafe std.gd* GetNodeValue(std.fx._Node* _Pnode)
   {
     return (std.gd*) ((IntPtr) _Pnode + 12);
   }
 
-  internal static unsafe std.cz* bog(std.cz* self)
+  internal static unsafe std.cz* Increment(std.cz* self)
   {
     Module1.boi((std.ge*) self);
     return self;
   }
 
-  internal static unsafe std.fx._Node* boh(std.ge* self)
+  internal static unsafe std.fx._Node* GetNode(std.ge* self)
   {
     return (std.fx._Node*) *(int*) self;
   }
