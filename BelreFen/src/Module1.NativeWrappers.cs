@@ -166,7 +166,7 @@ internal partial class Module1
 		return (IKeyData)handle.Target;
 	}
 
-	internal unsafe static void cmy(nw* _This)
+	internal unsafe static void TidyVector(nw* _This)
 	{
 		if (*(int*)_This != 0)
 		{
@@ -178,7 +178,7 @@ internal partial class Module1
 		*(int*)((byte*)_This + 8) = 0;
 	}
 
-	internal unsafe static void cna(lj* _This, TpmValidationLevel.Enum* _Val)
+	internal unsafe static void PushBackTpmLevel(lj* _This, TpmValidationLevel.Enum* _Val)
 	{
 		uint end = (uint)(*(int*)((byte*)_This + 4));
 		if ((uint)_Val < end && (uint)(*(int*)_This) <= (uint)_Val)
@@ -235,12 +235,12 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void cne(ny* __unnamed000, byte* _Ptr, uint __unnamed001)
+	internal unsafe static void Deallocate(ny* __unnamed000, byte* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
 
-	internal unsafe static void dpd(lj* _This, TpmValidationLevel.Enum* _Val)
+	internal unsafe static void AddTpmLevel(lj* _This, TpmValidationLevel.Enum* _Val)
 	{
 		uint end = (uint)(*(int*)((byte*)_This + 4));
 		if ((uint)_Val < end && (uint)(*(int*)_This) <= (uint)_Val)
@@ -297,13 +297,13 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static byte* cni(nw* __unnamed000, byte* _First, byte* _Last, byte* _Ptr)
+	internal unsafe static byte* MoveBytes(nw* __unnamed000, byte* _First, byte* _Last, byte* _Ptr)
 	{
 		uint byteCount = (uint)(_Last - _First);
 		return (byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount;
 	}
 
-	internal unsafe static TpmValidationLevel.Enum* cnj(lj* __unnamed000, TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Ptr)
+	internal unsafe static TpmValidationLevel.Enum* MoveTpmLevels(lj* __unnamed000, TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Ptr)
 	{
 		uint byteCount = (uint)((_Last - _First) * 4);
 		return (TpmValidationLevel.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
@@ -388,7 +388,7 @@ internal partial class Module1
 		return (IReadOnlyVolume)handle.Target;
 	}
 
-	internal unsafe static void coe(jy* _This, jv* _Val)
+	internal unsafe static void PushBackKeyData(jy* _This, jv* _Val)
 	{
 		uint end = (uint)(*(int*)((byte*)_This + 4));
 		if ((uint)_Val < end && (uint)(*(int*)_This) <= (uint)_Val)
@@ -422,7 +422,7 @@ internal partial class Module1
 		crf((PolicyDiskInfo*)((byte*)__unnamed000 + 4));
 	}
 
-	internal unsafe static lj* cpj(lj* _This, lj* _Right)
+	internal unsafe static lj* AssignTpmLevels(lj* _This, lj* _Right)
 	{
 		if (_This != _Right)
 		{
@@ -446,7 +446,7 @@ internal partial class Module1
 				else if ((uint)count <= (uint)((*(int*)((byte*)_This + 8) - begin) >> 2))
 				{
 					TpmValidationLevel.Enum* middle = (TpmValidationLevel.Enum*)(size * 4 + rightBegin);
-					cqo((TpmValidationLevel.Enum*)rightBegin, middle, (TpmValidationLevel.Enum*)begin);
+					CopyTpmLevels((TpmValidationLevel.Enum*)rightBegin, middle, (TpmValidationLevel.Enum*)begin);
 					TpmValidationLevel.Enum* end = (TpmValidationLevel.Enum*)(*(int*)((byte*)_This + 4));
 					uint tailBytes = (uint)(((*(int*)((byte*)_Right + 4) - (int)middle) >> 2) * 4);
 					*(int*)((byte*)_This + 4) = (int)((byte*)memmove((void*)end, (void*)middle, tailBytes) + tailBytes);
@@ -460,7 +460,7 @@ internal partial class Module1
 					uint newCount = (uint)((*(int*)((byte*)_Right + 4) - *(int*)_Right) >> 2);
 					if (cdq(_This, newCount))
 					{
-						*(int*)((byte*)_This + 4) = (int)cqp(_This, (TpmValidationLevel.Enum*)(*(int*)_Right), (TpmValidationLevel.Enum*)(*(int*)((byte*)_Right + 4)), (TpmValidationLevel.Enum*)(*(int*)_This));
+						*(int*)((byte*)_This + 4) = (int)CopyTpmLevels(_This, (TpmValidationLevel.Enum*)(*(int*)_Right), (TpmValidationLevel.Enum*)(*(int*)((byte*)_Right + 4)), (TpmValidationLevel.Enum*)(*(int*)_This));
 					}
 				}
 			}
@@ -468,7 +468,7 @@ internal partial class Module1
 		return _This;
 	}
 
-	internal unsafe static ll* cpk(ll* _This, ll* _Right)
+	internal unsafe static ll* AssignKeyProtectorTypes(ll* _This, ll* _Right)
 	{
 		if (_This != _Right)
 		{
@@ -492,7 +492,7 @@ internal partial class Module1
 				else if ((uint)count <= (uint)((*(int*)((byte*)_This + 8) - begin) >> 2))
 				{
 					KeyProtectorType.Enum* middle = (KeyProtectorType.Enum*)(size * 4 + rightBegin);
-					cqq((KeyProtectorType.Enum*)rightBegin, middle, (KeyProtectorType.Enum*)begin);
+					CopyKeyProtectorTypes((KeyProtectorType.Enum*)rightBegin, middle, (KeyProtectorType.Enum*)begin);
 					KeyProtectorType.Enum* end = (KeyProtectorType.Enum*)(*(int*)((byte*)_This + 4));
 					uint tailBytes = (uint)(((*(int*)((byte*)_Right + 4) - (int)middle) >> 2) * 4);
 					*(int*)((byte*)_This + 4) = (int)((byte*)memmove((void*)end, (void*)middle, tailBytes) + tailBytes);
@@ -506,7 +506,7 @@ internal partial class Module1
 					uint newCount = (uint)((*(int*)((byte*)_Right + 4) - *(int*)_Right) >> 2);
 					if (chw(_This, newCount))
 					{
-						*(int*)((byte*)_This + 4) = (int)cqr(_This, (KeyProtectorType.Enum*)(*(int*)_Right), (KeyProtectorType.Enum*)(*(int*)((byte*)_Right + 4)), (KeyProtectorType.Enum*)(*(int*)_This));
+						*(int*)((byte*)_This + 4) = (int)CopyKeyProtectorTypes(_This, (KeyProtectorType.Enum*)(*(int*)_Right), (KeyProtectorType.Enum*)(*(int*)((byte*)_Right + 4)), (KeyProtectorType.Enum*)(*(int*)_This));
 					}
 				}
 			}
@@ -577,27 +577,27 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static TpmValidationLevel.Enum* cqo(TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Dest)
+	internal unsafe static TpmValidationLevel.Enum* CopyTpmLevels(TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Dest)
 	{
 		uint byteCount = (uint)((_Last - _First) * 4);
 		memmove((void*)_Dest, (void*)_First, byteCount);
 		return (TpmValidationLevel.Enum*)((byte*)_Dest + byteCount);
 	}
 
-	internal unsafe static TpmValidationLevel.Enum* cqp(lj* __unnamed000, TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Ptr)
+	internal unsafe static TpmValidationLevel.Enum* CopyTpmLevels(lj* __unnamed000, TpmValidationLevel.Enum* _First, TpmValidationLevel.Enum* _Last, TpmValidationLevel.Enum* _Ptr)
 	{
 		uint byteCount = (uint)((_Last - _First) * 4);
 		return (TpmValidationLevel.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
 	}
 
-	internal unsafe static KeyProtectorType.Enum* cqq(KeyProtectorType.Enum* _First, KeyProtectorType.Enum* _Last, KeyProtectorType.Enum* _Dest)
+	internal unsafe static KeyProtectorType.Enum* CopyKeyProtectorTypes(KeyProtectorType.Enum* _First, KeyProtectorType.Enum* _Last, KeyProtectorType.Enum* _Dest)
 	{
 		uint byteCount = (uint)((_Last - _First) * 4);
 		memmove((void*)_Dest, (void*)_First, byteCount);
 		return (KeyProtectorType.Enum*)((byte*)_Dest + byteCount);
 	}
 
-	internal unsafe static KeyProtectorType.Enum* cqr(ll* __unnamed000, KeyProtectorType.Enum* _First, KeyProtectorType.Enum* _Last, KeyProtectorType.Enum* _Ptr)
+	internal unsafe static KeyProtectorType.Enum* CopyKeyProtectorTypes(ll* __unnamed000, KeyProtectorType.Enum* _First, KeyProtectorType.Enum* _Last, KeyProtectorType.Enum* _Ptr)
 	{
 		uint byteCount = (uint)((_Last - _First) * 4);
 		return (KeyProtectorType.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
@@ -712,7 +712,7 @@ internal partial class Module1
 	internal unsafe static void crq(PolicyDiskInfo* _This, lj* Profile)
 	{
 		lj* pDestTPMProfile = (lj*)((byte*)_This + 16);
-		cpj(pDestTPMProfile, Profile);
+		AssignTpmLevels(pDestTPMProfile, Profile);
 	}
 
 	internal unsafe static li* crr(PolicyDiskInfo* _This)
@@ -733,7 +733,7 @@ internal partial class Module1
 	internal unsafe static void crw(PolicyDiskInfo* _This, ll* Protectors)
 	{
 		ll* pDestKeyProtectors = (ll*)((byte*)_This + 52);
-		cpk(pDestKeyProtectors, Protectors);
+		AssignKeyProtectorTypes(pDestKeyProtectors, Protectors);
 	}
 
 	internal unsafe static ProtectionType.Enum crx(PolicyDiskInfo* _This)

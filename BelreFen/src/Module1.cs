@@ -229,7 +229,7 @@ internal partial class Module1
     return Module1.CompareString(self, 0U, (uint) *(int*) ((IntPtr) self + 16), _Ptr, offset);
   }
 
-  internal static unsafe void bjn(std.el* self)
+  internal static unsafe void DestroyVector(std.el* self)
   {
     if (*(int*) self != 0)
     {
@@ -242,7 +242,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe std.ec* bjp(std.ec* self)
+  internal static unsafe std.ec* ConstructVolumeInfoVector(std.ec* self)
   {
     int num = 0;
     *(int*) self = num;
@@ -251,34 +251,34 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe void bjq(std.ec* self)
+  internal static unsafe void DestroyVolumeInfoVector(std.ec* self)
   {
-    Module1.bln(self);
+    Module1.TidyVolumeInfoVector(self);
   }
 
-  internal static unsafe std.bt* bjr(std.ec* self, std.bt* result)
+  internal static unsafe std.bt* BeginVolumeInfos(std.ec* self, std.bt* result)
   {
     *(int*) result = *(int*) self;
     return result;
   }
 
-  internal static unsafe std.bt* bjs(std.ec* self, std.bt* result)
+  internal static unsafe std.bt* EndVolumeInfos(std.ec* self, std.bt* result)
   {
     *(int*) result = *(int*) ((IntPtr) self + 4);
     return result;
   }
 
-  internal static unsafe uint bjt(std.ec* self)
+  internal static unsafe uint VolumeInfoCount(std.ec* self)
   {
     return (uint) (*(int*) ((IntPtr) self + 4) - *(int*) self >> 3);
   }
 
-  internal static unsafe boost.dw* bju(std.ec* self, uint _Pos)
+  internal static unsafe boost.dw* VolumeInfoAt(std.ec* self, uint _Pos)
   {
     return (boost.dw*) ((int) (_Pos * 8U) + *(int*) self);
   }
 
-  internal static unsafe void bjv(std.ec* self, boost.dw* _Val)
+  internal static unsafe void PushBackVolumeInfo(std.ec* self, boost.dw* _Val)
   {
     uint num = (uint) *(int*) ((IntPtr) self + 4);
     int flag = (uint) _Val >= num || (uint) *(int*) self > (uint) _Val ? 0 : 1;
@@ -299,7 +299,7 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe boost.dw* bjw(boost.dw* self)
+  internal static unsafe boost.dw* ConstructEmptyVolumeInfoPointer(boost.dw* self)
   {
     int num = 0;
     *(int*) self = num;
@@ -307,7 +307,7 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe boost.dw* bjw(boost.dw* self, void* placeholder)
+  internal static unsafe boost.dw* ConstructEmptyVolumeInfoPointer(boost.dw* self, void* placeholder)
   {
     int num = 0;
     *(int*) self = num;
@@ -315,12 +315,12 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe IVolumeInfo* bjy(boost.dw* self)
+  internal static unsafe IVolumeInfo* GetVolumeInfo(boost.dw* self)
   {
     return (IVolumeInfo*) *(int*) self;
   }
 
-  internal static unsafe void bka(std.en* self)
+  internal static unsafe void DestroyVector(std.en* self)
   {
     if (*(int*) self != 0)
     {
@@ -333,7 +333,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe std.en* bkb(std.en* self, std.en* _Right)
+  internal static unsafe std.en* AssignVector(std.en* self, std.en* _Right)
   {
     if (self != _Right)
     {
@@ -376,7 +376,7 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe std.ed* bkc(std.ed* self)
+  internal static unsafe std.ed* ConstructVector(std.ed* self)
   {
     int num = 0;
     *(int*) self = num;
@@ -385,9 +385,9 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe void bkd(std.ed* self)
+  internal static unsafe void DestroyVector(std.ed* self)
   {
-    Module1.blr(self);
+    Module1.TidyVector(self);
   }
 
   [SecurityCritical]
@@ -399,12 +399,12 @@ internal partial class Module1
     *(int*) self = 0;
   }
 
-  internal static unsafe void bkg(std.ef* self)
+  internal static unsafe void DestroyVector(std.ef* self)
   {
-    Module1.blt(self);
+    Module1.TidyVector(self);
   }
 
-  internal static unsafe uint bkh(std.ef* self)
+  internal static unsafe uint Count(std.ef* self)
   {
     return (uint) (*(int*) ((IntPtr) self + 4) - *(int*) self >> 3);
   }
@@ -419,7 +419,7 @@ internal partial class Module1
     return Module1.SGMTraceLog(*(int*) ((IntPtr) self + 8), *(int*) self, *(int*) ((IntPtr) self + 4), (uint) line, (uint) *(int*) ((IntPtr) self + 12), (uint) errorCode, pwcText);
   }
 
-  internal static unsafe std.ea* bkn(std.ea* self)
+  internal static unsafe std.ea* ConstructVector(std.ea* self)
   {
     int num = 0;
     *(int*) self = num;
@@ -428,12 +428,12 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe void bko(std.ea* self)
+  internal static unsafe void DestroyVector(std.ea* self)
   {
-    Module1.bmc(self);
+    Module1.TidyVector(self);
   }
 
-  internal static unsafe void bkp(std.ea* self, boost.dv* _Val)
+  internal static unsafe void PushBack(std.ea* self, boost.dv* _Val)
   {
     uint num = (uint) *(int*) ((IntPtr) self + 4);
     int flag = (uint) _Val >= num || (uint) *(int*) self > (uint) _Val ? 0 : 1;
@@ -546,7 +546,7 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe boost.ee* bkw(boost.ee* self, void* placeholder)
+  internal static unsafe boost.ee* ConstructEmptyDiskInfoPointer(boost.ee* self, void* placeholder)
   {
     int num = 0;
     *(int*) self = num;
@@ -554,30 +554,30 @@ internal partial class Module1
     return self;
   }
 
-  internal static unsafe BelreFen.PolicyDiskInfo* bky(boost.ee* self)
+  internal static unsafe BelreFen.PolicyDiskInfo* GetPolicyDiskInfo(boost.ee* self)
   {
     return (BelreFen.PolicyDiskInfo*) *(int*) self;
   }
 
-  internal static unsafe void bkz(std.ex* self)
+  internal static unsafe void DestroyDiskInfoVector(std.ex* self)
   {
-    Module1.bmg(self);
+    Module1.TidyDiskInfoVector(self);
   }
 
-  internal static unsafe std.cr* bla(std.ex* self, std.cr* result)
+  internal static unsafe std.cr* BeginDiskInfos(std.ex* self, std.cr* result)
   {
     *(int*) result = *(int*) self;
     return result;
   }
 
-  internal static unsafe std.cr* blb(std.ex* self, std.cr* result)
+  internal static unsafe std.cr* EndDiskInfos(std.ex* self, std.cr* result)
   {
     *(int*) result = *(int*) ((IntPtr) self + 4);
     return result;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool blc(std.ex* self)
+  internal static unsafe bool IsDiskInfoVectorEmpty(std.ex* self)
   {
     return *(int*) self == *(int*) ((IntPtr) self + 4);
   }
@@ -628,7 +628,7 @@ internal partial class Module1
       Module1.Append(self, _Newsize - num, '\0');
   }
 
-  internal static unsafe void blh(std.ez* self, char* _Ptr, uint count)
+  internal static unsafe void Deallocate(std.ez* self, char* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -638,7 +638,7 @@ internal partial class Module1
     Module1.delete((void*) *(int*) ((IntPtr) self + 4));
   }
 
-  internal static unsafe void bln(std.ec* self)
+  internal static unsafe void TidyVolumeInfoVector(std.ec* self)
   {
     if (*(int*) self != 0)
     {
@@ -662,7 +662,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe void blq(std.en* self)
+  internal static unsafe void TidyVector(std.en* self)
   {
     if (*(int*) self != 0)
     {
@@ -675,7 +675,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe void blr(std.ed* self)
+  internal static unsafe void TidyVector(std.ed* self)
   {
     if (*(int*) self != 0)
     {
@@ -699,7 +699,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe void blt(std.ef* self)
+  internal static unsafe void TidyVector(std.ef* self)
   {
     if (*(int*) self != 0)
     {
@@ -728,19 +728,19 @@ internal partial class Module1
     Module1.delete((void*) *(int*) self);
   }
 
-  internal static unsafe std.fm* blx(std.ea* self, std.fm* result)
+  internal static unsafe std.fm* Begin(std.ea* self, std.fm* result)
   {
     *(int*) result = *(int*) self;
     return result;
   }
 
-  internal static unsafe std.fm* bly(std.ea* self, std.fm* result)
+  internal static unsafe std.fm* End(std.ea* self, std.fm* result)
   {
     *(int*) result = *(int*) ((IntPtr) self + 4);
     return result;
   }
 
-  internal static unsafe void bmc(std.ea* self)
+  internal static unsafe void TidyVector(std.ea* self)
   {
     if (*(int*) self != 0)
     {
@@ -796,7 +796,7 @@ internal partial class Module1
   {
   }
 
-  internal static unsafe void bmg(std.ex* self)
+  internal static unsafe void TidyDiskInfoVector(std.ex* self)
   {
     if (*(int*) self != 0)
     {
@@ -820,7 +820,7 @@ internal partial class Module1
     *(int*) ((IntPtr) self + 8) = num1;
   }
 
-  internal static unsafe void bmj(std.ey* self, sbyte* _Ptr, uint count)
+  internal static unsafe void Deallocate(std.ey* self, sbyte* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -894,12 +894,12 @@ internal partial class Module1
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe void bmy(std.fa* self, boost.dw* _Ptr, uint count)
+  internal static unsafe void DeallocateVolumeInfos(std.fa* self, boost.dw* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
 
-  internal static unsafe void bmz(std.fb* self, boost.fq* _Ptr, uint count)
+  internal static unsafe void Deallocate(std.fb* self, boost.fq* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -921,7 +921,7 @@ internal partial class Module1
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
 
-  internal static unsafe void bnf(std.fd* self, boost.dv* _Ptr, uint count)
+  internal static unsafe void Deallocate(std.fd* self, boost.dv* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -955,7 +955,7 @@ internal partial class Module1
     return (*(int*) self == *(int*) _Right ? 1 : 0) == 0;
   }
 
-  internal static unsafe void bnl(std.gc* self, boost.ee* _Ptr, uint count)
+  internal static unsafe void DeallocateDiskInfos(std.gc* self, boost.ee* _Ptr, uint count)
   {
     Module1.delete((void*) _Ptr);
   }
@@ -1091,7 +1091,7 @@ internal partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool bpe(boost.dw* p, void* unused)
+  internal static unsafe bool HasVolumeInfo(boost.dw* p, void* unused)
   {
     int num = *(int*) p != 0 ? 1 : 0;
     return num != 0;
