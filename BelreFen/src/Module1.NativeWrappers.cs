@@ -10,7 +10,7 @@ using System.Security;
 
 internal partial class Module1
 {
-	internal unsafe static int ckv(KeyProtectorInstaller* _This, UserInteraction* pUI, dt* Drv, SecureString InStr, int error, DialogType.Enum DialogType, DialogFlavor.Enum DialogFlavor, [MarshalAs(UnmanagedType.U1)] bool AskAgain, [MarshalAs(UnmanagedType.U1)] bool isRebootRequired, [MarshalAs(UnmanagedType.U1)] bool isPostponeAllowed)
+	internal unsafe static int ShowDialog(KeyProtectorInstaller* _This, UserInteraction* pUI, dt* Drv, SecureString InStr, int error, DialogType.Enum DialogType, DialogFlavor.Enum DialogFlavor, [MarshalAs(UnmanagedType.U1)] bool AskAgain, [MarshalAs(UnmanagedType.U1)] bool isRebootRequired, [MarshalAs(UnmanagedType.U1)] bool isPostponeAllowed)
 	{
 		int result = 0;
 		DateTime started = DateTime.Now;
@@ -46,7 +46,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void ckx(ns* _Pnode)
+	internal unsafe static void FreeReadWriteVolumeHandle(ns* _Pnode)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
 		handle.Free();
@@ -54,7 +54,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static IReadWriteVolume cky(ns* _Pnode)
+	internal unsafe static IReadWriteVolume GetReadWriteVolume(ns* _Pnode)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
 		return (IReadWriteVolume)handle.Target;
@@ -67,12 +67,12 @@ internal partial class Module1
 		return (IReadWriteVolume)handle.Target;
 	}
 
-	internal unsafe static void* cli(nt* __unnamed000, type_info* __unnamed001)
+	internal unsafe static void* GetDeleter(nt* __unnamed000, type_info* __unnamed001)
 	{
 		return null;
 	}
 
-	internal unsafe static void* clj(nt* __unnamed000)
+	internal unsafe static void* GetUntypedDeleter(nt* __unnamed000)
 	{
 		return null;
 	}
@@ -82,7 +82,7 @@ internal partial class Module1
 		dpg(os, *_Val);
 	}
 
-	internal unsafe static void cls(KeyProtectorKind* _This)
+	internal unsafe static void DestroyKeyProtectorKind(KeyProtectorKind* _This)
 	{
 		KeyProtectorKind* capacity = (KeyProtectorKind*)((byte*)_This + 20);
 		if (8u <= (uint)(*(int*)capacity))
@@ -94,12 +94,12 @@ internal partial class Module1
 		*(short*)_This = 0;
 	}
 
-	internal unsafe static KeyProtectorType.Enum clw(KeyProtectorKind* _This)
+	internal unsafe static KeyProtectorType.Enum GetKeyProtectorType(KeyProtectorKind* _This)
 	{
 		return (KeyProtectorType.Enum)(*(int*)((byte*)_This + 32));
 	}
 
-	internal unsafe static KeyProtectorKind.ProtectorUsage clx(KeyProtectorKind* _This)
+	internal unsafe static KeyProtectorKind.ProtectorUsage GetProtectorUsage(KeyProtectorKind* _This)
 	{
 		return (KeyProtectorKind.ProtectorUsage)(*(int*)((byte*)_This + 28));
 	}
@@ -110,49 +110,49 @@ internal partial class Module1
 		return (object)cme(_This, gpVolume) != null;
 	}
 
-	internal unsafe static void cmm(NativeKeyData* _This)
+	internal unsafe static void LoadKeyDataStrings(NativeKeyData* _This)
 	{
 		NativeKeyData* keyData = (NativeKeyData*)((byte*)_This + 8);
-		CopyToWideString(cmx((nx*)keyData).ID, (dt*)((byte*)_This + 12));
-		CopyToWideString(cmx((nx*)keyData).FriendlyName, (dt*)((byte*)_This + 40));
+		CopyToWideString(GetKeyData((nx*)keyData).ID, (dt*)((byte*)_This + 12));
+		CopyToWideString(GetKeyData((nx*)keyData).FriendlyName, (dt*)((byte*)_This + 40));
 		try
 		{
-			CopyToWideString(cmx((nx*)keyData).NumericalPassword, (dt*)((byte*)_This + 68));
+			CopyToWideString(GetKeyData((nx*)keyData).NumericalPassword, (dt*)((byte*)_This + 68));
 		}
 		catch (ExternalException)
 		{
 		}
-		CopyToWideString(cmx((nx*)((byte*)_This + 8)).ExternalKeyFileName, (dt*)((byte*)_This + 96));
+		CopyToWideString(GetKeyData((nx*)((byte*)_This + 8)).ExternalKeyFileName, (dt*)((byte*)_This + 96));
 	}
 
-	internal unsafe static KeyProtectorType.Enum cmn(NativeKeyData* pNativeKeyData)
+	internal unsafe static KeyProtectorType.Enum GetKeyProtectorType(NativeKeyData* pNativeKeyData)
 	{
-		return cmx((nx*)((byte*)pNativeKeyData + 8)).Type;
+		return GetKeyData((nx*)((byte*)pNativeKeyData + 8)).Type;
 	}
 
-	internal unsafe static dt* cmo(NativeKeyData* _This)
+	internal unsafe static dt* GetId(NativeKeyData* _This)
 	{
 		return (dt*)((byte*)_This + 12);
 	}
 
-	internal unsafe static dt* cmp(NativeKeyData* _This)
+	internal unsafe static dt* GetFriendlyName(NativeKeyData* _This)
 	{
 		return (dt*)((byte*)_This + 40);
 	}
 
-	internal unsafe static dt* cmq(NativeKeyData* _This)
+	internal unsafe static dt* GetNumericalPassword(NativeKeyData* _This)
 	{
 		return (dt*)((byte*)_This + 68);
 	}
 
-	internal unsafe static dt* cmr(NativeKeyData* _This)
+	internal unsafe static dt* GetExternalKeyFileName(NativeKeyData* _This)
 	{
 		return (dt*)((byte*)_This + 96);
 	}
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static void cmw(nx* _Pnode)
+	internal unsafe static void FreeKeyDataHandle(nx* _Pnode)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
 		handle.Free();
@@ -160,7 +160,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static IKeyData cmx(nx* _Pnode)
+	internal unsafe static IKeyData GetKeyData(nx* _Pnode)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
 		return (IKeyData)handle.Target;
@@ -309,72 +309,72 @@ internal partial class Module1
 		return (TpmValidationLevel.Enum*)((byte*)memmove((void*)_Ptr, (void*)_First, byteCount) + byteCount);
 	}
 
-	internal unsafe static void cnp(NativeReadOnlyVolume* _This)
+	internal unsafe static void LoadVolumeStrings(NativeReadOnlyVolume* _This)
 	{
 		NativeReadOnlyVolume* volume = (NativeReadOnlyVolume*)((byte*)_This + 8);
-		CopyToWideString(cod((oc*)volume).DeviceID, (dt*)((byte*)_This + 12));
-		CopyToWideString(cod((oc*)volume).PersistentVolumeID, (dt*)((byte*)_This + 40));
-		CopyToWideString(cod((oc*)volume).DriveLetter, (dt*)((byte*)_This + 68));
+		CopyToWideString(GetReadOnlyVolume((oc*)volume).DeviceID, (dt*)((byte*)_This + 12));
+		CopyToWideString(GetReadOnlyVolume((oc*)volume).PersistentVolumeID, (dt*)((byte*)_This + 40));
+		CopyToWideString(GetReadOnlyVolume((oc*)volume).DriveLetter, (dt*)((byte*)_This + 68));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cnq(NativeReadOnlyVolume* _This)
+	internal unsafe static bool IsLocked(NativeReadOnlyVolume* _This)
 	{
-		return cod((oc*)((byte*)_This + 8)).Locked;
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).Locked;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cnr(NativeReadOnlyVolume* _This)
+	internal unsafe static bool IsProtected(NativeReadOnlyVolume* _This)
 	{
-		return cod((oc*)((byte*)_This + 8)).Protected;
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).Protected;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cns(NativeReadOnlyVolume* _This)
+	internal unsafe static bool IsAutoUnlockEnabled(NativeReadOnlyVolume* _This)
 	{
-		return cod((oc*)((byte*)_This + 8)).AutoUnlockEnabled;
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).AutoUnlockEnabled;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cnt(NativeReadOnlyVolume* _This, int iType)
+	internal unsafe static bool IsKeyProtectorAvailable(NativeReadOnlyVolume* _This, int iType)
 	{
-		return cod((oc*)((byte*)_This + 8)).KeyProtectorAvailable;
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).KeyProtectorAvailable;
 	}
 
-	internal unsafe static ProtectionType.Enum cnu(NativeReadOnlyVolume* _This)
+	internal unsafe static ProtectionType.Enum GetProtection(NativeReadOnlyVolume* _This)
 	{
-		return cod((oc*)((byte*)_This + 8)).Protection;
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).Protection;
 	}
 
-	internal unsafe static ConversionStatusType.Enum cnv(NativeReadOnlyVolume* _This)
+	internal unsafe static ConversionStatusType.Enum GetConversionStatus(NativeReadOnlyVolume* _This)
 	{
 		uint ByteCount = 0u;
-		return cod((oc*)((byte*)_This + 8)).GetConversionStatus(ref ByteCount);
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).GetConversionStatus(ref ByteCount);
 	}
 
-	internal unsafe static EncryptionMethodType.Enum cnw(NativeReadOnlyVolume* _This)
+	internal unsafe static EncryptionMethodType.Enum GetEncryptionMethod(NativeReadOnlyVolume* _This)
 	{
-		return cod((oc*)((byte*)_This + 8)).EncryptionMethod;
+		return GetReadOnlyVolume((oc*)((byte*)_This + 8)).EncryptionMethod;
 	}
 
-	internal unsafe static dt* cnx(NativeReadOnlyVolume* _This)
+	internal unsafe static dt* GetDeviceId(NativeReadOnlyVolume* _This)
 	{
 		return (dt*)((byte*)_This + 12);
 	}
 
-	internal unsafe static dt* cny(NativeReadOnlyVolume* _This)
+	internal unsafe static dt* GetPersistentVolumeId(NativeReadOnlyVolume* _This)
 	{
 		return (dt*)((byte*)_This + 40);
 	}
 
-	internal unsafe static dt* cnz(NativeReadOnlyVolume* _This)
+	internal unsafe static dt* GetDriveLetter(NativeReadOnlyVolume* _This)
 	{
 		return (dt*)((byte*)_This + 68);
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void coc(oc* _Pnode)
+	internal unsafe static void FreeReadOnlyVolumeHandle(oc* _Pnode)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
 		handle.Free();
@@ -382,7 +382,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static IReadOnlyVolume cod(oc* _Pnode)
+	internal unsafe static IReadOnlyVolume GetReadOnlyVolume(oc* _Pnode)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)_Pnode);
 		return (IReadOnlyVolume)handle.Target;
@@ -417,9 +417,9 @@ internal partial class Module1
 		cpm((oj*)__unnamed000);
 	}
 
-	internal unsafe static void cpc(oi* __unnamed000)
+	internal unsafe static void DestroyDiskInfoPair(oi* __unnamed000)
 	{
-		crf((PolicyDiskInfo*)((byte*)__unnamed000 + 4));
+		DestroyPolicyDiskInfo((PolicyDiskInfo*)((byte*)__unnamed000 + 4));
 	}
 
 	internal unsafe static lj* AssignTpmLevels(lj* _This, lj* _Right)
@@ -569,7 +569,7 @@ internal partial class Module1
 				EraseSubtree(_This, *(oq._Node**)((byte*)node + 8));
 				node = *(oq._Node**)node;
 				oi* value = (oi*)((byte*)_Rootnode + 12);
-				crf((PolicyDiskInfo*)((byte*)value + 4));
+				DestroyPolicyDiskInfo((PolicyDiskInfo*)((byte*)value + 4));
 				delete((void*)_Rootnode);
 				_Rootnode = node;
 			}
@@ -608,12 +608,12 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static void cqt(om* _Alval, oi* _Pdest)
+	internal unsafe static void DestroyDiskInfoPair(om* _Alval, oi* _Pdest)
 	{
-		crf((PolicyDiskInfo*)((byte*)_Pdest + 4));
+		DestroyPolicyDiskInfo((PolicyDiskInfo*)((byte*)_Pdest + 4));
 	}
 
-	internal unsafe static void crd(om* _Alval, oi* _Pdest, oi* _Src)
+	internal unsafe static void ConstructDiskInfoPair(om* _Alval, oi* _Pdest, oi* _Src)
 	{
 		oi* original = _Pdest;
 		bool constructed = false;
@@ -635,7 +635,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void cre(lr* _Alval, RecoveryKeyType.Enum* _Pdest, RecoveryKeyType.Enum* _Src)
+	internal unsafe static void CopyConstructRecoveryKeyType(lr* _Alval, RecoveryKeyType.Enum* _Pdest, RecoveryKeyType.Enum* _Src)
 	{
 		RecoveryKeyType.Enum* original = _Pdest;
 		bool constructed = false;
@@ -657,59 +657,59 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U2)]
-	internal unsafe static char crg(PolicyDiskInfo* _This)
+	internal unsafe static char GetDriveLetter(PolicyDiskInfo* _This)
 	{
 		return (char)(*(ushort*)((byte*)_This + 4));
 	}
 
-	internal unsafe static void crh(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U2)] char cDriveLetter)
+	internal unsafe static void SetDriveLetter(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U2)] char cDriveLetter)
 	{
 		*(ushort*)((byte*)_This + 4) = towupper(cDriveLetter);
 	}
 
-	internal unsafe static EncryptionMethodType.Enum cri(PolicyDiskInfo* _This)
+	internal unsafe static EncryptionMethodType.Enum GetEncryptionMethod(PolicyDiskInfo* _This)
 	{
 		return (EncryptionMethodType.Enum)(*(int*)((byte*)_This + 8));
 	}
 
-	internal unsafe static void crj(PolicyDiskInfo* _This, EncryptionMethodType.Enum EncMethod)
+	internal unsafe static void SetEncryptionMethod(PolicyDiskInfo* _This, EncryptionMethodType.Enum EncMethod)
 	{
 		*(int*)((byte*)_This + 8) = (int)EncMethod;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool crk(PolicyDiskInfo* _This)
+	internal unsafe static bool IsSystemVolume(PolicyDiskInfo* _This)
 	{
 		return *((byte*)_This + 6) != 0;
 	}
 
-	internal unsafe static void crl(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U1)] bool system)
+	internal unsafe static void SetSystemVolume(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U1)] bool system)
 	{
 		*(bool*)((byte*)_This + 6) = system;
 	}
 
-	internal unsafe static EncryptionFlags.Enum crm(PolicyDiskInfo* _This)
+	internal unsafe static EncryptionFlags.Enum GetEncryptionFlags(PolicyDiskInfo* _This)
 	{
 		return (EncryptionFlags.Enum)(*(int*)((byte*)_This + 12));
 	}
 
-	internal unsafe static void crn(PolicyDiskInfo* _This, EncryptionFlags.Enum EncFlags)
+	internal unsafe static void SetEncryptionFlags(PolicyDiskInfo* _This, EncryptionFlags.Enum EncFlags)
 	{
 		*(int*)((byte*)_This + 12) = (int)EncFlags;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cro(PolicyDiskInfo* _This)
+	internal unsafe static bool HasTpmProfile(PolicyDiskInfo* _This)
 	{
 		return ((*(int*)((byte*)_This + 20) - *(int*)((byte*)_This + 16)) >> 2) != 0;
 	}
 
-	internal unsafe static lj* crp(PolicyDiskInfo* _This)
+	internal unsafe static lj* GetTpmProfile(PolicyDiskInfo* _This)
 	{
 		return (lj*)((byte*)_This + 16);
 	}
 
-	internal unsafe static void crq(PolicyDiskInfo* _This, lj* Profile)
+	internal unsafe static void SetTpmProfile(PolicyDiskInfo* _This, lj* Profile)
 	{
 		lj* pDestTPMProfile = (lj*)((byte*)_This + 16);
 		AssignTpmLevels(pDestTPMProfile, Profile);
@@ -720,28 +720,28 @@ internal partial class Module1
 		return (li*)((byte*)_This + 32);
 	}
 
-	internal unsafe static KeyProtectorType.Enum crt(PolicyDiskInfo* _This)
+	internal unsafe static KeyProtectorType.Enum GetKeyProtectorType(PolicyDiskInfo* _This)
 	{
 		return (KeyProtectorType.Enum)(*(int*)((byte*)_This + 48));
 	}
 
-	internal unsafe static void cru(PolicyDiskInfo* _This, KeyProtectorType.Enum Protector)
+	internal unsafe static void SetKeyProtectorType(PolicyDiskInfo* _This, KeyProtectorType.Enum Protector)
 	{
 		*(int*)((byte*)_This + 48) = (int)Protector;
 	}
 
-	internal unsafe static void crw(PolicyDiskInfo* _This, ll* Protectors)
+	internal unsafe static void SetKeyProtectorTypes(PolicyDiskInfo* _This, ll* Protectors)
 	{
 		ll* pDestKeyProtectors = (ll*)((byte*)_This + 52);
 		AssignKeyProtectorTypes(pDestKeyProtectors, Protectors);
 	}
 
-	internal unsafe static ProtectionType.Enum crx(PolicyDiskInfo* _This)
+	internal unsafe static ProtectionType.Enum GetProtection(PolicyDiskInfo* _This)
 	{
 		return (ProtectionType.Enum)(*(int*)((byte*)_This + 68));
 	}
 
-	internal unsafe static void cry(PolicyDiskInfo* _This, ProtectionType.Enum Protection)
+	internal unsafe static void SetProtection(PolicyDiskInfo* _This, ProtectionType.Enum Protection)
 	{
 		*(int*)((byte*)_This + 68) = (int)Protection;
 	}
@@ -768,12 +768,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool csc(PolicyDiskInfo* _This)
+	internal unsafe static bool IsAutoUnlockAllowed(PolicyDiskInfo* _This)
 	{
 		return *((byte*)_This + 73) != 0;
 	}
 
-	internal unsafe static void csd(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U1)] bool isAutoUnlockAllowed)
+	internal unsafe static void SetAutoUnlockAllowed(PolicyDiskInfo* _This, [MarshalAs(UnmanagedType.U1)] bool isAutoUnlockAllowed)
 	{
 		*(bool*)((byte*)_This + 73) = isAutoUnlockAllowed;
 	}

@@ -392,7 +392,7 @@ internal partial class Module1
 
   [SecurityCritical]
   [DebuggerStepThrough]
-  internal static unsafe void bke(eo* self)
+  internal static unsafe void FreeConfigurationHandle(eo* self)
   {
     IntPtr handle = new IntPtr(*(int*) self);
     ((GCHandle) handle).Free();
@@ -414,7 +414,7 @@ internal partial class Module1
     Module1.dis(*(int*) self);
   }
 
-  internal static unsafe int bkj(TypeSafeTracer.et* self, int errorCode, int line, char* pwcText)
+  internal static unsafe int WriteTrace(TypeSafeTracer.et* self, int errorCode, int line, char* pwcText)
   {
     return Module1.SGMTraceLog(*(int*) ((IntPtr) self + 8), *(int*) self, *(int*) ((IntPtr) self + 4), (uint) line, (uint) *(int*) ((IntPtr) self + 12), (uint) errorCode, pwcText);
   }
