@@ -38,7 +38,7 @@ namespace WmiHermes
                 {
                     do
                     {
-                        m_Collection.Add((IReadOnlyVolume)new BitLockerReadOnlyVolume((WMIBitLockerProxy)oEnumerater.Current));
+                        m_Collection.Add(new BitLockerReadOnlyVolume((WMIBitLockerProxy)oEnumerater.Current));
                     }
                     while (oEnumerater.MoveNext() == true);
                 }
@@ -58,7 +58,7 @@ namespace WmiHermes
                 {
                     do
                     {
-                        m_Collection.Add((IReadWriteVolume)new BitLockerReadWriteVolume((WMIBitLockerProxy)oEnumerater.Current));
+                        m_Collection.Add(new BitLockerReadWriteVolume((WMIBitLockerProxy)oEnumerater.Current));
                     }
                     while (oEnumerater.MoveNext() == true);
                 }
