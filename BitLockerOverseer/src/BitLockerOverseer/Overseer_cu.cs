@@ -457,8 +457,7 @@ namespace WmiHermes
 						this.m_Collection.Add(new BitLockerOverseer.WMIBitLockerProxy((System.Management.ManagementObject)enumerator.Current));
 					}while(enumerator.MoveNext());
 				}
-				bool bCountMatches = this.m_Collection.Count == gpSourceCollection.Count;
-				System.Diagnostics.Debug.Assert(bCountMatches);
+				System.Diagnostics.Debug.Assert(this.m_Collection.Count == gpSourceCollection.Count);
 			}
 		}
 	}
@@ -481,8 +480,7 @@ namespace WmiHermes
 						this.m_Collection.Add(new BitLockerOverseer.BitLockerReadOnlyVolume((BitLockerOverseer.WMIBitLockerProxy)enumerator.Current));
 					}while(enumerator.MoveNext());
 				}
-				bool bCountMatches = this.m_Collection.Count == gpSourceCollection.Count;
-				System.Diagnostics.Debug.Assert(bCountMatches);
+				System.Diagnostics.Debug.Assert(this.m_Collection.Count == gpSourceCollection.Count);
 			}
 		}
 	}
@@ -505,8 +503,7 @@ namespace WmiHermes
 						this.m_Collection.Add(new BitLockerOverseer.BitLockerReadWriteVolume((BitLockerOverseer.WMIBitLockerProxy)enumerator.Current));
 					}while(enumerator.MoveNext());
 				}
-				bool bCountMatches = this.m_Collection.Count == gpSourceCollection.Count;
-				System.Diagnostics.Debug.Assert(bCountMatches);
+				System.Diagnostics.Debug.Assert(this.m_Collection.Count == gpSourceCollection.Count);
 			}
 		}
 	}
