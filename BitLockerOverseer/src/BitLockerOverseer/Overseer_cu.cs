@@ -11,13 +11,13 @@ namespace BitLockerOverseer
 			get
 			{
 				uint iStatus = 0;
-				byte[] pArray = null;
-				iStatus = BitLockerProxy.GetKeyProtectorPlatformValidationProfile(ID, ref pArray);
+				byte[] arrayValidationProfile = null;
+				iStatus = BitLockerProxy.GetKeyProtectorPlatformValidationProfile(ID, ref arrayValidationProfile);
 				if(iStatus != 0)
 				{
 					throw new System.ComponentModel.Win32Exception((int)iStatus);
 				}
-				return new BelreFen.TpmProfile(pArray);
+				return new BelreFen.TpmProfile(arrayValidationProfile);
 			}
 		}
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
