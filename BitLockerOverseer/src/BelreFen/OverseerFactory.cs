@@ -25,12 +25,12 @@ namespace BelreFen
     {
       get
       {
-        m_Lock.AcquireReaderLock(-1);
+        m_Lock.AcquireReaderLock(System.Threading.Timeout.Infinite);
         try
         {
           if(m_gpBitLocker == null)
           {
-            var iCookie = m_Lock.UpgradeToWriterLock(-1);
+            var iCookie = m_Lock.UpgradeToWriterLock(System.Threading.Timeout.Infinite);
             if(m_gpBitLocker == null)
             {
               m_gpBitLocker = new BitLockerOverseer.Overseer();
