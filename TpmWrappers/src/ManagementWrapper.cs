@@ -40,7 +40,7 @@ abstract class ManagementWrapper : IDisposable {
     }
     first = (bool)args[0];
     second = (uint)args[1];
-    return ((uint)(0));
+    return 0;
   }
 
   public unsafe uint InvokeStringPair(sbyte* methodName, ref string first, ref string second) {
@@ -55,7 +55,7 @@ abstract class ManagementWrapper : IDisposable {
     }
     first = (string)args[0];
     second = (string)args[1];
-    return ((uint)(0));
+    return 0;
   }
 
   public unsafe uint InvokeUintPair(sbyte* methodName, ref uint first, ref uint second) {
@@ -70,7 +70,7 @@ abstract class ManagementWrapper : IDisposable {
     }
     first = (uint)args[0];
     second = (uint)args[1];
-    return ((uint)(0));
+    return 0;
   }
 
   public unsafe uint InvokeBool(sbyte* methodName, ref bool value) {
@@ -83,7 +83,7 @@ abstract class ManagementWrapper : IDisposable {
       return result;
     }
     value = (bool)args[0];
-    return ((uint)(0));
+    return 0;
   }
 
   public unsafe uint InvokeString(sbyte* methodName, ref string value) {
@@ -96,7 +96,7 @@ abstract class ManagementWrapper : IDisposable {
       return result;
     }
     value = (string)args[0];
-    return ((uint)(0));
+    return 0;
   }
 
   public unsafe uint InvokeUint(sbyte* methodName, ref uint value) {
@@ -109,7 +109,7 @@ abstract class ManagementWrapper : IDisposable {
       return result;
     }
     value = (uint)args[0];
-    return ((uint)(0));
+    return 0;
   }
 
   public unsafe uint InvokeNoArgs(sbyte* methodName) {

@@ -30,8 +30,7 @@ partial class TpmObjectCollection : IEnumerable, IDisposable {
         }
         while (enumerator.MoveNext());
       }
-      byte allAdded = (byte)(((this.items.Count == instances.Count)) ? 1 : 0);
-      Debug.Assert(allAdded != 0);
+      Debug.Assert(this.items.Count == instances.Count);
     }
   }
 
@@ -48,7 +47,7 @@ partial class TpmObjectCollection : IEnumerable, IDisposable {
   }
 
   virtual public IEnumerator GetEnumerator() {
-    return ((IEnumerator)(this.items.GetEnumerator()));
+    return this.items.GetEnumerator();
   }
 
   virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {

@@ -11,7 +11,7 @@ class TpmObjectSearcher : IEnumerable, IDisposable {
   void Refresh() {
     try {
       this.collection.Clear();
-      this.collection.Load((ICollection)this.managementClass.GetInstances());
+      this.collection.Load(this.managementClass.GetInstances());
     } catch (ManagementException) {
       this.collection.Clear();
     }
@@ -33,7 +33,7 @@ class TpmObjectSearcher : IEnumerable, IDisposable {
       try {
       } finally {
         try {
-          ((IDisposable)(this.collection)).Dispose();
+          this.collection.Dispose();
         } finally {
           try {
             ((IDisposable)(this.managementClass)).Dispose();

@@ -14,8 +14,7 @@ sealed class TpmWrapper : ManagementWrapper {
     index = 0;
     if (0 < text.Length) {
       do {
-        char ch = text[index];
-        secure.AppendChar(ch);
+        secure.AppendChar(text[index]);
         index = index + 1;
       } while (index < text.Length);
     }
