@@ -17,7 +17,7 @@ abstract class ManagementWrapper : IDisposable {
     return (string)this.managementObject.GetPropertyValue(propertyName);
   }
 
-  virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+  virtual protected void Release(bool disposing) {
     if (disposing) {
       this.managementObject.Dispose();
     }

@@ -50,7 +50,7 @@ partial class TpmObjectCollection : IEnumerable, IDisposable {
     return this.items.GetEnumerator();
   }
 
-  virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+  virtual protected void Release(bool disposing) {
     if (disposing) {
       this.Clear();
       IDisposable disposable = this.readOnlyItems as IDisposable;

@@ -28,7 +28,7 @@ class TpmObjectSearcher : IEnumerable, IDisposable {
   }
 
   [HandleProcessCorruptedStateExceptions]
-  virtual protected void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+  virtual protected void Release(bool disposing) {
     if (disposing) {
       try {
       } finally {

@@ -22,7 +22,7 @@ sealed class TpmWrapper : ManagementWrapper {
   }
 
   [HandleProcessCorruptedStateExceptions]
-  protected sealed override void Release([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+  protected sealed override void Release(bool disposing) {
     if (disposing) {
       try {
         this.OnRelease();
