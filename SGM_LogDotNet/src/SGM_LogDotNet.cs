@@ -76,8 +76,7 @@ namespace Raldafen.SafeGuard.SGM_LogDotNet
                 lResult = GetLoggingUser(pHandle, baOutput, size);
                 if (lResult == 0)
                 {
-                    UnicodeEncoding u = new UnicodeEncoding();
-                    m_strUserSID = u.GetString(baOutput);
+                    m_strUserSID = new UnicodeEncoding().GetString(baOutput);
                     m_strUserSID = System.Text.RegularExpressions.Regex.Replace(m_strUserSID, @"\0", "");
                 }
             }
