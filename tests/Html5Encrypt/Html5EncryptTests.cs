@@ -9,22 +9,22 @@ using Xunit;
 
 namespace Tests.Html5EncryptTests
 {
-	// with 011's tests: they change the policy and the stand-ins' settings that Module1.qr reads through part 011
+	// with 011's tests: they change the policy and the stand-ins' settings that Module1.EncryptFile reads through part 011
 	[Collection("SGM log")]
 	public unsafe class Html5EncryptTests
 	{
-		// Module1.qr as Html5EncryptForm's background worker calls it: native strings in, success out
+		// Module1.EncryptFile as Html5EncryptForm's background worker calls it: native strings in, success out
 		private static bool Encrypt(string plainPath, string htmlPath, string password)
 		{
 			NativeHtml5Adapter adapter = new NativeHtml5Adapter { Language = 1033 };
 			fixed (char* plain = plainPath, name = Path.GetFileName(plainPath), html = htmlPath, pwd = password)
 			{
-				return Module1.qr(&adapter, plain, name, html, pwd);
+				return Module1.EncryptFile(&adapter, plain, name, html, pwd);
 			}
 		}
 
 		[Fact]
-		public void Qr_EncryptsFileIntoSelfDecryptingHtml()
+		public void EncryptFile_EncryptsIntoSelfDecryptingHtml()
 		{
 			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "html5enc_" + Guid.NewGuid().ToString("N"))).FullName;
 			try

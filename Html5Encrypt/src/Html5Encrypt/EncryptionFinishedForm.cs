@@ -32,7 +32,7 @@ namespace Html5Encrypt
 				this.originalFileName = originalFileName;
 				this.encryptedFileName = encryptedFileName;
 				this.nativeAdapter = nativeAdapter;
-				CultureInfo cultureInfo = new CultureInfo(Module1.qk(nativeAdapter));
+				CultureInfo cultureInfo = new CultureInfo(Module1.GetLanguage(nativeAdapter));
 				Thread.CurrentThread.CurrentCulture = cultureInfo;
 				Thread.CurrentThread.CurrentUICulture = cultureInfo;
 				this.InitializeComponent();

@@ -68,7 +68,7 @@ namespace Html5Encrypt
 			try
 			{
 				this.FilePath = filePath;
-				CultureInfo cultureInfo = new CultureInfo(Module1.qk(this.adapter));
+				CultureInfo cultureInfo = new CultureInfo(Module1.GetLanguage(this.adapter));
 				Thread.CurrentThread.CurrentCulture = cultureInfo;
 				Thread.CurrentThread.CurrentUICulture = cultureInfo;
 				this.InitializeComponent();
@@ -372,7 +372,7 @@ namespace Html5Encrypt
 			char* encryptedFilePath = (char*)encryptedFilePathHandle.ToPointer();
 			IntPtr passwordHandle = Marshal.SecureStringToGlobalAllocUnicode(encryptionArguments.Password);
 			char* password = (char*)passwordHandle.ToPointer();
-			bool result = Module1.qr(this.adapter, plainFilePath, plainFileName, encryptedFilePath, password);
+			bool result = Module1.EncryptFile(this.adapter, plainFilePath, plainFileName, encryptedFilePath, password);
 			Marshal.FreeHGlobal(plainFileNameHandle);
 			Marshal.FreeHGlobal(plainFilePathHandle);
 			Marshal.FreeHGlobal(encryptedFilePathHandle);

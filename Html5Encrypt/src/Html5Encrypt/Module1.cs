@@ -15,13 +15,13 @@ namespace Html5Encrypt
 
 	internal static class Module1
 	{
-		internal static unsafe int qk(NativeHtml5Adapter* adapter)
+		internal static unsafe int GetLanguage(NativeHtml5Adapter* adapter)
 		{
 			return adapter->Language;
 		}
 
 		// Encrypts the file into the self-decrypting .html; false when that fails
-		internal static unsafe bool qr(NativeHtml5Adapter* adapter, char* plainFilePath, char* plainFileName, char* encryptedFilePath, char* password)
+		internal static unsafe bool EncryptFile(NativeHtml5Adapter* adapter, char* plainFilePath, char* plainFileName, char* encryptedFilePath, char* password)
 		{
 			int length = 0;
 			while (password[length] != '\0')
