@@ -13,7 +13,7 @@ namespace std
 			*(int*)((byte*)target + 20) = 7;
 			*(int*)((byte*)target + 16) = 0;
 			*(short*)target = 0;
-			Module1.mt(target, source, 0u, uint.MaxValue);
+			Module1.Assign(target, source, 0u, uint.MaxValue);
 		}
 
 		[SpecialName]

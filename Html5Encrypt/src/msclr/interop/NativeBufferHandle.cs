@@ -9,7 +9,7 @@ namespace msclr.interop
 
 		private unsafe void FreeBuffer()
 		{
-			Module1.qd((void*)this._ptr);
+			Module1.DeleteArray((void*)this._ptr);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -17,7 +17,7 @@ namespace msclr.interop
 		{
 			if (disposing)
 			{
-				Module1.qd((void*)this._ptr);
+				Module1.DeleteArray((void*)this._ptr);
 			}
 			else
 			{
