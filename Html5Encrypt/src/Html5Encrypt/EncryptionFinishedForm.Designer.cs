@@ -72,7 +72,7 @@ namespace Html5Encrypt
 					global::System.ComponentModel.Container container = this.components;
 					if (container != null)
 					{
-						((IDisposable)container).Dispose();
+						container.Dispose();
 					}
 				}
 				finally

@@ -26,7 +26,7 @@ namespace Html5Encrypt
 
 		public unsafe EncryptionFinishedForm(string originalFileName, string encryptedFileName, NativeHtml5Adapter* nativeAdapter)
 		{
-			bool flag = false;
+			bool initialized = false;
 			try
 			{
 				this.originalFileName = originalFileName;
@@ -38,11 +38,11 @@ namespace Html5Encrypt
 				this.InitializeComponent();
 				this.resourceManager = new ResourceManager("Html5Encrypt.Resources", this.GetType().Assembly);
 				this.SetCaptions();
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!initialized)
 				{
 					base.Dispose(true);
 				}

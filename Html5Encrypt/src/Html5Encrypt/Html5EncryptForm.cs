@@ -64,7 +64,7 @@ namespace Html5Encrypt
 		public unsafe Html5EncryptForm(string filePath, NativeHtml5Adapter* nativeAdapter)
 		{
 			this.adapter = nativeAdapter;
-			bool flag = false;
+			bool initialized = false;
 			try
 			{
 				this.FilePath = filePath;
@@ -76,11 +76,11 @@ namespace Html5Encrypt
 				this.SetCaptions();
 				this.AddAndConfigurePasswordBoxes();
 				this.CenterToScreen();
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!initialized)
 				{
 					base.Dispose(true);
 				}
@@ -121,20 +121,20 @@ namespace Html5Encrypt
 			{
 				encryptedFilePath = directory + fileName + ".html";
 			}
-			int num = 2;
+			int copyNumber = 2;
 			if (File.Exists(encryptedFilePath))
 			{
 				do
 				{
 					if (!string.IsNullOrEmpty(extension))
 					{
-						encryptedFilePath = directory + fileName + "_" + extension + "(" + num + ")" + ".html";
+						encryptedFilePath = directory + fileName + "_" + extension + "(" + copyNumber + ")" + ".html";
 					}
 					else
 					{
-						encryptedFilePath = directory + fileName + "(" + num + ")" + ".html";
+						encryptedFilePath = directory + fileName + "(" + copyNumber + ")" + ".html";
 					}
-					num++;
+					copyNumber++;
 				}
 				while (File.Exists(encryptedFilePath));
 			}
@@ -311,8 +311,7 @@ namespace Html5Encrypt
 
 		private void encryptButton_Click(object sender, EventArgs e)
 		{
-			string message = null;
-			message = string.Empty;
+			string message = string.Empty;
 			string caption = this.resourceManager.GetString("PasswordErrorCaption");
 			if (this.passwordBox.SecurePassword.Length == 0)
 			{
@@ -410,8 +409,7 @@ namespace Html5Encrypt
 		{
 			try
 			{
-				string str = this.resourceManager.GetString("HelpUrl");
-				Help.ShowHelp(this, str, HelpNavigator.Topic, "CreateSelfDecryptingHTML");
+				Help.ShowHelp(this, this.resourceManager.GetString("HelpUrl"), HelpNavigator.Topic, "CreateSelfDecryptingHTML");
 			}
 			catch (Exception)
 			{
