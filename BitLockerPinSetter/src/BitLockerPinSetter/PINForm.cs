@@ -143,9 +143,8 @@ namespace BitLockerPinSetter
                     minPinPasswordLength = (int) Module1.getPinPolicyMinLength(gpoConfig);
                     maxPinPasswordLength = (int) Module1.getPinPolicyMaxLength(gpoConfig);
 
-                    byte isEnhancedPinEnabled = (byte) (Module1.isEnhancedPinEnabled(gpoConfig) ? 1 : 0);
-                    this.isEnhancedPinEnabled = (isEnhancedPinEnabled != 0);
-                    if (isEnhancedPinEnabled != 0)
+                    isEnhancedPinEnabled = Module1.isEnhancedPinEnabled(gpoConfig);
+                    if (isEnhancedPinEnabled)
                     {
                         EncryptionPinStartupLabel.Text = String.Format(resourceMgr.GetObject("EnterEnhancedPin").ToString(),
                                                                     minPinPasswordLength,
@@ -279,10 +278,10 @@ namespace BitLockerPinSetter
 
         private unsafe void ReleaseResources()
         {
-            IContainer hn = components;
-            if (hn != null)
+            IContainer container = components;
+            if (container != null)
             {
-                hn.Dispose();
+                container.Dispose();
             }
 
             GpoConfig* temp = gpoConfig;

@@ -49,7 +49,7 @@ namespace BitLockerPinSetter
             DrvInfo = drvInfo;
             AskAgain = askAgain;
             RequireInput = requireInput;
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(idLang);
@@ -72,8 +72,8 @@ namespace BitLockerPinSetter
                     PostponeButton.Enabled = false;
                 }
                 EncryptionLabel.Text = messages.GetString("DriveEncryptionText");
-                int num = (int)dialogFlavor;
-                if (num != 0 && (num & 1) == 1)
+                int flavor = (int)dialogFlavor;
+                if (flavor != 0 && (flavor & 1) == 1)
                 {
                     EncryptionListInfoLabel.Visible = false;
                     EncryptionLabel.Text = messages.GetString("ModifyToStartupKey");
@@ -122,11 +122,11 @@ namespace BitLockerPinSetter
                 eventWatcherVolume.EventArrived += watcher_VolumeArrived;
                 eventWatcherVolume.Start();
                 Refresh_Click(null, null);
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -195,8 +195,7 @@ namespace BitLockerPinSetter
             resources.ApplyResources(columnHeaderType, "columnHeaderType");
             resources.ApplyResources(columnHeaderSize, "columnHeaderSize");
             imageListDrives.ImageStream = (ImageListStreamer)resources.GetObject("imageListDrives.ImageStream");
-            Color transparent = Color.Transparent;
-            imageListDrives.TransparentColor = transparent;
+            imageListDrives.TransparentColor = Color.Transparent;
             imageListDrives.Images.SetKeyName(0, "Unknown");
             imageListDrives.Images.SetKeyName(1, "Remote");
             imageListDrives.Images.SetKeyName(2, "Cdrom");
@@ -236,8 +235,7 @@ namespace BitLockerPinSetter
             resources.ApplyResources(SelectLocationLabel, "SelectLocationLabel");
             SelectLocationLabel.Name = "SelectLocationLabel";
             imageListDialog.ImageStream = (ImageListStreamer)resources.GetObject("imageListDialog.ImageStream");
-            Color transparent2 = Color.Transparent;
-            imageListDialog.TransparentColor = transparent2;
+            imageListDialog.TransparentColor = Color.Transparent;
             imageListDialog.Images.SetKeyName(0, "RefreshDoc");
             resources.ApplyResources(EncryptionLabel, "EncryptionLabel");
             EncryptionLabel.Name = "EncryptionLabel";
@@ -269,8 +267,7 @@ namespace BitLockerPinSetter
             OuterFlowLayoutPanel.Controls.Add(buttonPanel);
             OuterFlowLayoutPanel.Name = "OuterFlowLayoutPanel";
             resources.ApplyResources(InfoPanel, "InfoPanel");
-            Color info = SystemColors.Info;
-            InfoPanel.BackColor = info;
+            InfoPanel.BackColor = SystemColors.Info;
             InfoPanel.Controls.Add(InfoIcon);
             InfoPanel.Controls.Add(InfoLabel);
             InfoPanel.Name = "InfoPanel";
@@ -279,8 +276,7 @@ namespace BitLockerPinSetter
             InfoIcon.TabStop = false;
             resources.ApplyResources(InfoLabel, "InfoLabel");
             InfoLabel.Name = "InfoLabel";
-            Color activeBorder = SystemColors.ActiveBorder;
-            InfoPanelBorder.BackColor = activeBorder;
+            InfoPanelBorder.BackColor = SystemColors.ActiveBorder;
             resources.ApplyResources(InfoPanelBorder, "InfoPanelBorder");
             InfoPanelBorder.Name = "InfoPanelBorder";
             this.AcceptButton = OkButton;
