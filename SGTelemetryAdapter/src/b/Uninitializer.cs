@@ -42,7 +42,7 @@ namespace b
             try
 			{
 				RuntimeHelpers.PrepareConstrainedRegions();
-                Monitor.TryEnter(@lock, -1, ref lockTaken);
+                Monitor.TryEnter(@lock, Timeout.Infinite, ref lockTaken);
                 RuntimeHelpers.PrepareDelegate(handler);
                 Push(handler);
 			}
@@ -72,7 +72,7 @@ namespace b
             try
 			{
 				RuntimeHelpers.PrepareConstrainedRegions();
-				Monitor.TryEnter(@lock, -1, ref lockTaken);
+				Monitor.TryEnter(@lock, Timeout.Infinite, ref lockTaken);
 				IEnumerator enumerator = GetEnumerator();
                 try
                 {
