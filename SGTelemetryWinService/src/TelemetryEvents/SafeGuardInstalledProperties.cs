@@ -72,8 +72,7 @@ namespace SGTelemetryWinService.TelemetryEvents
                                 return telemetryProperties;
                             }
 
-                            var installedVerision = createInstalledEventValue.ToString();
-                            telemetryProperties[PropertyLanvaniaInstalledVersion] = installedVerision;
+                            telemetryProperties[PropertyLanvaniaInstalledVersion] = createInstalledEventValue;
 
                             // remove the indicator value
                             telemetryKey.DeleteValue(LanvaniaInstalledEvent);
