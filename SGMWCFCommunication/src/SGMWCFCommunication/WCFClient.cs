@@ -19,8 +19,7 @@ namespace SGMWCFCommunication
         public WCFClient()
         {
             SecurityProtocolType securityProtocolType = 0;
-            Array values = Enum.GetValues(typeof(SecurityProtocolType));
-            foreach (SecurityProtocolType spt in values)
+            foreach (SecurityProtocolType spt in Enum.GetValues(typeof(SecurityProtocolType)))
             {
                 if (spt < SecurityProtocolType.Tls)
                 {
@@ -91,9 +90,9 @@ namespace SGMWCFCommunication
 
             try
             {
-                uint eSGError;
-                result = client.ExecCommand(cmd, xmlRequest, out eSGError);
-                error = (Raldafen.SafeGuard.Base.eSGError)eSGError;
+                uint err;
+                result = client.ExecCommand(cmd, xmlRequest, out err);
+                error = (eSGError)err;
 
                 client.Close();
             }
@@ -112,9 +111,9 @@ namespace SGMWCFCommunication
            
             try
             {
-                uint eSGError;
-                lanvaniaClient.OpenConnection(sessionId, sessionKey, out eSGError);
-                error = (Raldafen.SafeGuard.Base.eSGError)eSGError;
+                uint err;
+                lanvaniaClient.OpenConnection(sessionId, sessionKey, out err);
+                error = (eSGError)err;
                 lanvaniaClient.Close();
             }
             catch (Exception e)
@@ -131,9 +130,9 @@ namespace SGMWCFCommunication
 
             try
             {
-                uint eSGError;
-                client.CloseConnection(sessionId, out eSGError);
-                error = (Raldafen.SafeGuard.Base.eSGError)eSGError;
+                uint err;
+                client.CloseConnection(sessionId, out err);
+                error = (eSGError)err;
                 client.Close();
             }
             catch (Exception e)
