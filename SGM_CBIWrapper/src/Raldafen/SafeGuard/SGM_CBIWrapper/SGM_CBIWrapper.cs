@@ -544,7 +544,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
             uint result = 0;
             if (bSignature == null)
             {
-                return 0x2000001Au;
+                return (uint)CbiErrorCode.InvalidParameter;
             }
             byte* pChar;
             uint length = (uint) bSignature.Length;
@@ -584,7 +584,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
                     return result;
                 }
             }
-            return 0x2000001Au;
+            return (uint)CbiErrorCode.InvalidParameter;
         }
 
         public virtual uint CBIWSlotWaitForEventAt(uint slotId, uint eventId, uint timeout)
@@ -636,7 +636,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
             result = 0;
             if (*ulBufferLen < (uint) pList.Count)
             {
-                result = 0x2000001B;
+                result = (uint)CbiErrorCode.BufferTooSmall;
             }
             else
             {
@@ -650,7 +650,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
                     }
                     catch (Exception)
                     {
-                        return 0x2000001A;
+                        return (uint)CbiErrorCode.InvalidParameter;
                     }
                     pchBuffer[index] = (byte) item;
                     index++;
@@ -692,7 +692,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
                 }
                 return 0;
             }
-            return 0x2000001B;
+            return (uint)CbiErrorCode.BufferTooSmall;
         }
 
         public virtual void SetCodePage(int iCodePage)

@@ -85,7 +85,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		Hashtable hashtable = new Hashtable();
 		SGM_Certificate certificate = new SGM_Certificate(wrapper, certHandle);
 		CbiErrorCode result = (CbiErrorCode)certificate.WrapperField.CBIWCertGetAttributes(certHandle, hashtable);
-		if (result == CbiErrorCode.Code0)
+		if (result == CbiErrorCode.Ok)
 		{
 			certificate.ApplyAttributes(hashtable);
 			certificate.AutoFreeHandleField = autoFreeHandle;
@@ -101,13 +101,13 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 	public static SGM_Certificate LoadByP7Blob(out uint errorCode, byte[] p7Blob, ICbiWrapper wrapper)
 	{
 		CbiErrorCode result = (CbiErrorCode)wrapper.CBIWStoreCreate("", 1u, out var storeHdl);
-		if (result != CbiErrorCode.Code0)
+		if (result != CbiErrorCode.Ok)
 		{
 			errorCode = (uint)result;
 			return null;
 		}
 		result = (CbiErrorCode)wrapper.CBIWPKCS7Import(storeHdl, p7Blob, 0u);
-		if (result != CbiErrorCode.Code0)
+		if (result != CbiErrorCode.Ok)
 		{
 			wrapper.CBIWStoreClose(storeHdl);
 			wrapper.CBIWFreeHandle(storeHdl);
@@ -121,7 +121,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		hashtable.Add("SerialNumber", "");
 		hashtable.Add("KeyUsage", 0u);
 		result = (CbiErrorCode)wrapper.CBIWStoreEnumCertificates(storeHdl, 1u, hashtable, out var foundCertHdl);
-		if (result != CbiErrorCode.Code0)
+		if (result != CbiErrorCode.Ok)
 		{
 			wrapper.CBIWStoreClose(storeHdl);
 			wrapper.CBIWFreeHandle(storeHdl);
@@ -130,7 +130,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		}
 		Hashtable hashtable2 = new Hashtable();
 		result = (CbiErrorCode)wrapper.CBIWCertGetAttributes(foundCertHdl, hashtable2);
-		if (result == CbiErrorCode.Code0)
+		if (result == CbiErrorCode.Ok)
 		{
 			SGM_Certificate certificate = new SGM_Certificate(wrapper, foundCertHdl, hashtable2);
 			certificate.StoreHandleField = storeHdl;
@@ -149,11 +149,11 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		Hashtable attributes = new Hashtable();
 		CbiErrorCode result = (CbiErrorCode)wrapper.CBIWCertCreate(htAttributes, storeHdl, out var certHdl);
 		errorCode = (uint)result;
-		if (result == CbiErrorCode.Code0)
+		if (result == CbiErrorCode.Ok)
 		{
 			result = (CbiErrorCode)wrapper.CBIWCertGetAttributes(certHdl, attributes);
 			errorCode = (uint)result;
-			if (result == CbiErrorCode.Code0)
+			if (result == CbiErrorCode.Ok)
 			{
 				certificate = new SGM_Certificate(wrapper, certHdl, attributes);
 				certificate.AutoFreeHandleField = autoFreeHandle;
@@ -167,7 +167,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		uint handle = KeyHandleField;
 		if (handle == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		return WrapperField.CBIWCertVerify(handle, (uint)flags, ref verifyTime);
 	}
@@ -183,11 +183,11 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		pkcs7Blob = null;
 		if (KeyHandleField == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		ArrayList arrayList = new ArrayList();
 		CbiErrorCode result = (CbiErrorCode)WrapperField.CBIWPKCS7Export(KeyHandleField, arrayList, (uint)flags);
-		if (result == CbiErrorCode.Code0)
+		if (result == CbiErrorCode.Ok)
 		{
 			pkcs7Blob = (byte[])arrayList.ToArray(typeof(byte));
 		}
@@ -199,7 +199,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		uint handle = KeyHandleField;
 		if (handle == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		return WrapperField.CBIWCertExportToToken(handle, slotId);
 	}
@@ -210,11 +210,11 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		uint handle = KeyHandleField;
 		if (handle == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		uint usage = 0u;
 		CbiErrorCode result = (CbiErrorCode)WrapperField.CBIWCertGetIntendedKeyUsage(handle, out usage);
-		if (result == CbiErrorCode.Code0)
+		if (result == CbiErrorCode.Ok)
 		{
 			keyUsage = (KeyUsageFlag)usage;
 		}
@@ -227,7 +227,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		uint handle = KeyHandleField;
 		if (handle == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		return WrapperField.CBIWCertGetSlotId(handle, out slotId);
 	}
@@ -237,7 +237,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		uint handle = KeyHandleField;
 		if (handle == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		return WrapperField.CBIWCertMove(handle, storeHdl);
 	}
@@ -247,7 +247,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 		uint handle = KeyHandleField;
 		if (handle == 0)
 		{
-			return 536870920u;
+			return (uint)CbiErrorCode.InvalidHandle;
 		}
 		return WrapperField.CBIWCertCopy(handle, storeHdl);
 	}
