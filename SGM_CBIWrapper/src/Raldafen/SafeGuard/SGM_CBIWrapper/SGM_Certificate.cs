@@ -82,12 +82,12 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 
 	public static SGM_Certificate LoadByHandle(out uint errorCode, uint certHandle, [MarshalAs(UnmanagedType.U1)] bool autoFreeHandle, ICbiWrapper wrapper)
 	{
-		Hashtable hashtable = new Hashtable();
+		Hashtable attributes = new Hashtable();
 		SGM_Certificate certificate = new SGM_Certificate(wrapper, certHandle);
-		CbiErrorCode result = (CbiErrorCode)certificate.WrapperField.CBIWCertGetAttributes(certHandle, hashtable);
+		CbiErrorCode result = (CbiErrorCode)certificate.WrapperField.CBIWCertGetAttributes(certHandle, attributes);
 		if (result == CbiErrorCode.Ok)
 		{
-			certificate.ApplyAttributes(hashtable);
+			certificate.ApplyAttributes(attributes);
 			certificate.AutoFreeHandleField = autoFreeHandle;
 		}
 		else
@@ -100,7 +100,7 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 
 	public static SGM_Certificate LoadByP7Blob(out uint errorCode, byte[] p7Blob, ICbiWrapper wrapper)
 	{
-		CbiErrorCode result = (CbiErrorCode)wrapper.CBIWStoreCreate("", 1u, out var storeHdl);
+		CbiErrorCode result = (CbiErrorCode)wrapper.CBIWStoreCreate("", SGM_CBIWrapper.cCertStoreCreation_Temp, out var storeHdl);
 		if (result != CbiErrorCode.Ok)
 		{
 			errorCode = (uint)result;
@@ -114,13 +114,13 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 			errorCode = (uint)result;
 			return null;
 		}
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("Flags", 0u);
-		hashtable.Add("Subject", "");
-		hashtable.Add("Issuer", "");
-		hashtable.Add("SerialNumber", "");
-		hashtable.Add("KeyUsage", 0u);
-		result = (CbiErrorCode)wrapper.CBIWStoreEnumCertificates(storeHdl, 1u, hashtable, out var foundCertHdl);
+		Hashtable findParams = new Hashtable();
+		findParams.Add(SGM_CBIWrapper.FindParams_Flags, 0u);
+		findParams.Add(SGM_CBIWrapper.FindParams_Subject, "");
+		findParams.Add(SGM_CBIWrapper.FindParams_Issuer, "");
+		findParams.Add(SGM_CBIWrapper.FindParams_SerialNumber, "");
+		findParams.Add(SGM_CBIWrapper.FindParams_KeyUsage, 0u);
+		result = (CbiErrorCode)wrapper.CBIWStoreEnumCertificates(storeHdl, 1u, findParams, out var foundCertHdl);
 		if (result != CbiErrorCode.Ok)
 		{
 			wrapper.CBIWStoreClose(storeHdl);
@@ -128,11 +128,11 @@ public partial class SGM_Certificate : ISGM_Certificate, IDisposable
 			errorCode = (uint)result;
 			return null;
 		}
-		Hashtable hashtable2 = new Hashtable();
-		result = (CbiErrorCode)wrapper.CBIWCertGetAttributes(foundCertHdl, hashtable2);
+		Hashtable attributes = new Hashtable();
+		result = (CbiErrorCode)wrapper.CBIWCertGetAttributes(foundCertHdl, attributes);
 		if (result == CbiErrorCode.Ok)
 		{
-			SGM_Certificate certificate = new SGM_Certificate(wrapper, foundCertHdl, hashtable2);
+			SGM_Certificate certificate = new SGM_Certificate(wrapper, foundCertHdl, attributes);
 			certificate.StoreHandleField = storeHdl;
 			errorCode = 0u;
 			return certificate;
