@@ -49,7 +49,7 @@ internal class NestedModuleLoadException : ModuleLoadException
 
 	private Exception nestedException;
 
-	public Exception _Deleted
+	public Exception NestedException
 	{
 		get
 		{
@@ -64,26 +64,26 @@ internal class NestedModuleLoadException : ModuleLoadException
 	protected NestedModuleLoadException(SerializationInfo info, StreamingContext context)
 		: base(info, context)
 	{
-		this._Deleted = (Exception)info.GetValue("NestedException", typeof(Exception));
+		this.NestedException = (Exception)info.GetValue("NestedException", typeof(Exception));
 	}
 
 	public NestedModuleLoadException(string message, Exception innerException, Exception nestedException)
 		: base(message, innerException)
 	{
-		this._Deleted = nestedException;
+		this.NestedException = nestedException;
 	}
 
 	public override string ToString()
 	{
-		string arg = ((base.InnerException != null) ? base.InnerException.ToString() : string.Empty);
-		string arg2 = ((this._Deleted != null) ? this._Deleted.ToString() : string.Empty);
-		string arg3 = ((base.Message != null) ? base.Message : string.Empty);
+		string innerExceptionText = ((base.InnerException != null) ? base.InnerException.ToString() : string.Empty);
+		string nestedExceptionText = ((this.NestedException != null) ? this.NestedException.ToString() : string.Empty);
+		string message = ((base.Message != null) ? base.Message : string.Empty);
 		object[] args = new object[4]
 		{
 			GetType(),
-			arg3,
-			arg ?? string.Empty,
-			arg2 ?? string.Empty
+			message,
+			innerExceptionText ?? string.Empty,
+			nestedExceptionText ?? string.Empty
 		};
 		return string.Format(ToStringFormat, args);
 	}
@@ -92,7 +92,7 @@ internal class NestedModuleLoadException : ModuleLoadException
 	public override void GetObjectData(SerializationInfo info, StreamingContext context)
 	{
 		base.GetObjectData(info, context);
-		info.AddValue("NestedException", this._Deleted, typeof(Exception));
+		info.AddValue("NestedException", this.NestedException, typeof(Exception));
 	}
 }
 

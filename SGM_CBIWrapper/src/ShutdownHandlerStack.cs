@@ -21,9 +21,9 @@ internal class ShutdownHandlerStack : Stack
 	[SecuritySafeCritical]
 	private ShutdownHandlerStack()
 	{
-		EventHandler value = new EventHandler(OnShutdown);
-		AppDomain.CurrentDomain.DomainUnload += value;
-		AppDomain.CurrentDomain.ProcessExit += value;
+		EventHandler handler = new EventHandler(OnShutdown);
+		AppDomain.CurrentDomain.DomainUnload += handler;
+		AppDomain.CurrentDomain.ProcessExit += handler;
 	}
 
 	[SecuritySafeCritical]
