@@ -16,9 +16,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
         public void Add(IntPtr ptr)
         {
 
-            System.Int64 value = ptr.ToInt64();
-
-            m_list.Add(value);
+            m_list.Add(ptr.ToInt64());
         }
 
         public void FreeUnmanagedExplicitly()

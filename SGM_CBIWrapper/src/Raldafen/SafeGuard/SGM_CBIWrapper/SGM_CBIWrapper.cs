@@ -634,7 +634,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
             uint result;
             ValueType item;
             result = 0;
-            if (*ulBufferLen < (uint) pList.Count)
+            if (*ulBufferLen < pList.Count)
             {
                 result = (uint)CbiErrorCode.BufferTooSmall;
             }
@@ -678,14 +678,14 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
 
         protected unsafe uint CharToByteArray(byte* pchBuffer, uint ulBufferLen, byte[] byteArray)
         {
-            if ((byteArray != null) && (((uint) byteArray.Length) >= ulBufferLen))
+            if ((byteArray != null) && (byteArray.Length >= ulBufferLen))
             {
                 uint index = 0;
                 if (0 < ulBufferLen)
                 {
                     do
                     {
-                        byteArray[(int) index] = pchBuffer[index];
+                        byteArray[index] = pchBuffer[index];
                         index++;
                     }
                     while (index < ulBufferLen);
