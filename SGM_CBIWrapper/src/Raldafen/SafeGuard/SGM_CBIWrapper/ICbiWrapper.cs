@@ -83,7 +83,7 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
 
         uint CBIWCertCreate([In] Hashtable htCertParams, uint storeHdl, out uint ui32CertHdl);
 
-        uint CBIWCertGetSlotId(uint cryptoHdl, out uint ui32CertHdl);
+        uint CBIWCertGetSlotId(uint cryptoHdl, out uint ui32SlotId);
 
         uint CBIWCRLCreate(uint caCryptoHdl, uint flags, [In] ref DateTime dtNextUpdate, out uint ui32CrlHdl);
 
@@ -197,9 +197,9 @@ namespace Raldafen.SafeGuard.SGM_CBIWrapper
 
         uint CBIWKeyStoreRemoveKey(uint ksHdl, string keyName);
 
-        uint CBIWKeyStoreGetKeyName(uint ksHdl, string strKeyName, out string keyName);
+        uint CBIWKeyStoreGetKeyName(uint ksHdl, string strKeyGUID, out string keyName);
 
-        uint CBIWKeyStoreGetKeyGUID(uint ksHdl, string strKeyName, out string keyName);
+        uint CBIWKeyStoreGetKeyGUID(uint ksHdl, string strKeyName, out string keyGUID);
 
 
         void SetCodePage(int iCodePage);
