@@ -133,7 +133,7 @@ namespace SafeGuard.OutlookPlugin
             try
             {
                 var encryptionStatus = EncryptionStatus.Invalid;
-                var noInspector = false;
+                var sendUnchanged = false;
 
                 if (e.Item.InspectorInvolved)
                 {
@@ -149,9 +149,9 @@ namespace SafeGuard.OutlookPlugin
 
                     // True means every recipient is internal and the policy says unchanged; the
                     // dialog and encryption are then skipped.
-                    noInspector = GetSendUnchanged(e.Item, config);
+                    sendUnchanged = GetSendUnchanged(e.Item, config);
 
-                    if (!noInspector)
+                    if (!sendUnchanged)
                     {
                         // RTF mail on Outlook 16 is refused unless the configuration forces it:
                         // the user is notified and sending is cancelled.
@@ -210,7 +210,7 @@ namespace SafeGuard.OutlookPlugin
                 // Reached for mails without an inspector and for internal mails sent unchanged; in
                 // both cases the visible attachments are logged as they are, with status
                 // Unchanged.
-                if (!e.Item.InspectorInvolved || noInspector)
+                if (!e.Item.InspectorInvolved || sendUnchanged)
                 {
                     TraceFactory.GetTrace().Trace(TraceLevel.Notice, "No Inspector or send unchanged.");
                     encryptionStatus = EncryptionStatus.Unchanged;
