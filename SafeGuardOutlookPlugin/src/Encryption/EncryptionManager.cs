@@ -204,7 +204,7 @@ namespace SafeGuard.OutlookPlugin.Encryption
 
                     SetACL(attachmentFilePath);
 
-                    var aI = new PlannedAttachment
+                    var plannedAttachment = new PlannedAttachment
                     {
                         FilePath = attachmentFilePath,
                         NewFileName = fileName,
@@ -214,24 +214,24 @@ namespace SafeGuard.OutlookPlugin.Encryption
 
                     EncryptionKey key;
                     bool isLANVANIAEncrypted = DriverCommunicationFactory.GetDriverCommunication().IsEncrypted(attachmentFilePath, out key);
-                    aI.Status = isLANVANIAEncrypted ? EncryptionStatus.LANVANIAEncrypted : EncryptionStatus.Plain;
-                    aI.Key = key;
+                    plannedAttachment.Status = isLANVANIAEncrypted ? EncryptionStatus.LANVANIAEncrypted : EncryptionStatus.Plain;
+                    plannedAttachment.Key = key;
                     if (isLANVANIAEncrypted)
                     {
                         if (keys == null || !keys.Contains(key))
                         {
-                            aI.Status = EncryptionStatus.LANVANIAEncryptedUnknown;
+                            plannedAttachment.Status = EncryptionStatus.LANVANIAEncryptedUnknown;
                         }
                     }
                     else
                     {
                         if (Html5WrapperFactory.GetHtml5Wrapper().IsEncrypted(attachmentFilePath))
                         {
-                            aI.Status = EncryptionStatus.SelfEncrypted;
+                            plannedAttachment.Status = EncryptionStatus.SelfEncrypted;
                         }
                     }
 
-                    plannedAttachments.Add(aI);
+                    plannedAttachments.Add(plannedAttachment);
                 }
                 catch (OutlookAttachmentProblemException)
                 {

@@ -40,14 +40,14 @@ namespace SafeGuard.OutlookPlugin.UI
 
             TraceFactory.GetTrace().Trace(TraceLevel.Info, "Showing Html5EncryptionDialog with " + def.ToString());
             bool defaultDecrypted = def == DialogDefault.Plain;
-            using (var decryptPlain = new SelectEncryptionMethods(defaultDecrypted, affectedAttachments, initializeEncryptionDialogType, affectedUnknownAttachments, new UiControlHelper.IsPasswordValidCallback(this.IsPasswordValid)))
+            using (var selectDialog = new SelectEncryptionMethods(defaultDecrypted, affectedAttachments, initializeEncryptionDialogType, affectedUnknownAttachments, new UiControlHelper.IsPasswordValidCallback(this.IsPasswordValid)))
             {
-                decryptPlain.ShowDialog();
+                selectDialog.ShowDialog();
 
-                if (decryptPlain.DialogResult == DialogResult.OK)
+                if (selectDialog.DialogResult == DialogResult.OK)
                 {
-                    this.password = decryptPlain.Password;
-                    this.status = decryptPlain.EncryptionStatus;
+                    this.password = selectDialog.Password;
+                    this.status = selectDialog.EncryptionStatus;
 
                     return true;
                 }

@@ -86,7 +86,7 @@ namespace SafeGuard.OutlookPlugin.UI
         {
             var unencryptedSupportedAttachments = attachments.Where(x => x.Status == EncryptionStatus.Plain).ToList();
             var keplerEncryptedAttachments = attachments.Where(x => x.Status == EncryptionStatus.LANVANIAEncrypted).ToList();
-            var nextGenEncryptedAttachments = attachments.Where(x => x.Status == EncryptionStatus.SelfEncrypted).ToList();
+            var htmlEncryptedAttachments = attachments.Where(x => x.Status == EncryptionStatus.SelfEncrypted).ToList();
 
             var unknownEncryptedAttachments = attachments.Where(x => x.Status == EncryptionStatus.LANVANIAEncryptedUnknown).ToList();
 
@@ -99,9 +99,9 @@ namespace SafeGuard.OutlookPlugin.UI
             {
                 keplerEncryptedAttachments = null;
             }
-            if (nextGenEncryptedAttachments.Count == 0)
+            if (htmlEncryptedAttachments.Count == 0)
             {
-                nextGenEncryptedAttachments = null;
+                htmlEncryptedAttachments = null;
             }
             if (unknownEncryptedAttachments.Count == 0)
             {
@@ -125,7 +125,7 @@ namespace SafeGuard.OutlookPlugin.UI
             actions.Add(new DialogActionFullDialog());
 
 
-            var htmlDialog = nextGenEncryptedAttachments != null;
+            var htmlDialog = htmlEncryptedAttachments != null;
             var keplerDialog = keplerEncryptedAttachments != null;
             var plain = unencryptedSupportedAttachments != null;
             var unknown = unknownEncryptedAttachments != null;
@@ -134,7 +134,7 @@ namespace SafeGuard.OutlookPlugin.UI
                 inApp, keyring, allRecipientsInternal, mailAction);
 
             DialogActionResult result = dialogToHandle.Execute(
-                nextGenEncryptedAttachments, keplerEncryptedAttachments, unencryptedSupportedAttachments, unknownEncryptedAttachments,
+                htmlEncryptedAttachments, keplerEncryptedAttachments, unencryptedSupportedAttachments, unknownEncryptedAttachments,
                 inApp, keyring, allRecipientsInternal, mailAction, (SecureString pwd, out string pwdMessage) =>
                 {
                     return PassphraseChecksFactory.GetPassphraseChecks().CheckRules(pwd, mailSubject, mailBody, out pwdMessage);

@@ -97,9 +97,9 @@ namespace SafeGuard.OutlookPlugin.UI
       this.passConfirm = securePassConfirm;
     }
 
-    internal void SetPasswordIsValid(bool isPasswordValid2)
+    internal void SetPasswordIsValid(bool isPasswordValid)
     {
-      this.PasswordIsValid = isPasswordValid2;
+      this.PasswordIsValid = isPasswordValid;
     }
 
     #endregion
