@@ -112,8 +112,7 @@ namespace SafeGuard.OutlookPlugin
             {
                 // The value is returned as T directly, without the converter step the
                 // UserProperties overloads use.
-                var propertyValue = propertyWrapper.Resource.GetProperty(schemaName);
-                return propertyValue;
+                return propertyWrapper.Resource.GetProperty(schemaName);
             }
         }
 

@@ -17,11 +17,7 @@ namespace SafeGuard.OutlookPlugin.DataTypes
 
         public static AttachmentInfo FromAttachment(IAttachment attachment)
         {
-            string fileName = attachment.FileName;
-            long size = attachment.Size;
-            EncryptionStatus status = attachment.EncryptionStatus;
-
-            return  new AttachmentInfo(fileName, size, status);
+            return new AttachmentInfo(attachment.FileName, attachment.Size, attachment.EncryptionStatus);
         }
     }
 }

@@ -107,8 +107,7 @@ namespace SafeGuard.OutlookPlugin.Encryption
             }
             catch (Exception e)
             {
-                var msg = "Could not set ACL";
-                TraceFactory.GetTrace().Trace(TraceLevel.Minor, msg, e);
+                TraceFactory.GetTrace().Trace(TraceLevel.Minor, "Could not set ACL", e);
             }
         }
 
@@ -509,8 +508,7 @@ namespace SafeGuard.OutlookPlugin.Encryption
             DeleteFileAndEmptyDirectory(plannedAttachment.FilePath);
             plannedAttachment.FilePath = outputFilePath;
             plannedAttachment.NewFileName = Path.GetFileName(outputFilePath);
-            var attachmentInfo = new FileInfo(outputFilePath);
-            plannedAttachment.Size = (int)attachmentInfo.Length;
+            plannedAttachment.Size = (int)new FileInfo(outputFilePath).Length;
         }
 
         private void DeleteFileAndEmptyDirectory(string filePath)

@@ -15,8 +15,7 @@ namespace SafeGuard.OutlookPlugin.Telemetry
       if (encryptedFiles == 0 && decryptedFiles == 0 && encryptedHTML5Files == 0 && keyMissingFiles == 0)
         return;
 
-      var driverCommunication = DriverCommunicationFactory.GetDriverCommunication();
-      driverCommunication.SendUsageData(encryptedFiles, encryptedHTML5Files, decryptedFiles, keyMissingFiles);
+      DriverCommunicationFactory.GetDriverCommunication().SendUsageData(encryptedFiles, encryptedHTML5Files, decryptedFiles, keyMissingFiles);
     }
   }
 }

@@ -81,8 +81,7 @@ namespace SafeGuard.OutlookPlugin.Encryption.FileEncryption
     {
         public void Decrypt(string path)
         {
-            LANVANIACppWrapper LANVANIAWrapper = LANVANIACppWrapper.GetInstance();
-            LANVANIAWrapper.Decrypt(path);
+            LANVANIACppWrapper.GetInstance().Decrypt(path);
         }
 
         public EncryptionKey GetKeplerEncryptionKey()

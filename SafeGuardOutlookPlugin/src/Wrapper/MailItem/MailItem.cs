@@ -170,8 +170,7 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
             {
                 this.CheckDisposed();
 
-                var allAttachments = this.GetAttachmentsFromNative();
-                return allAttachments;
+                return this.GetAttachmentsFromNative();
             }
         }
 
