@@ -38,7 +38,7 @@ namespace SafeGuard.OutlookPlugin.Tracing
       // caller and the four-argument Trace; that call catches all exceptions, so the reset to 3
       // always runs.
       LogEntry.FunctionOffsetInStack = 4;
-      ((ITrace) this).Trace(level, 0, message);
+      Trace(level, 0, message);
       LogEntry.FunctionOffsetInStack = 3;
     }
 
@@ -49,7 +49,7 @@ namespace SafeGuard.OutlookPlugin.Tracing
       message = string.Format("{0}\nException: {1}", message, exception);
 
       LogEntry.FunctionOffsetInStack = 4;
-      ((ITrace)this).Trace(level, 0, message);
+      Trace(level, 0, message);
       LogEntry.FunctionOffsetInStack = 3;
     }
 
@@ -58,7 +58,7 @@ namespace SafeGuard.OutlookPlugin.Tracing
       message = string.Format("{0}\nException: {1}", message, exception);
 
       LogEntry.FunctionOffsetInStack = 4;
-      ((ITrace)this).Trace(level, errorCode, message);
+      Trace(level, errorCode, message);
       LogEntry.FunctionOffsetInStack = 3;
     }
 
