@@ -4,6 +4,7 @@ using System.Threading;
 
 using Outlook = Microsoft.Office.Interop.Outlook;
 
+using SafeGuard.OutlookPlugin.DataTypes;
 using SafeGuard.OutlookPlugin.Encryption.FileEncryption;
 using SafeGuard.OutlookPlugin.Tracing;
 using SafeGuard.OutlookPlugin.Wrapper.Application;
@@ -49,7 +50,7 @@ namespace SafeGuard.OutlookPlugin
         {
             TraceFactory.GetTrace().Trace(TraceLevel.Notice, "Outlook addin unloaded.");
             // Indicate that a new Outlook process needs to be started
-            Environment.SetEnvironmentVariable("LANVANIA_OUTLOOK_RESTART", "1");
+            Environment.SetEnvironmentVariable(Constants.RestartEnvironmentVariableName, "1");
             Encryption.EncryptionManager.CleanupTempDirectory();
         }
         

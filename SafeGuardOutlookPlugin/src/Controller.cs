@@ -155,7 +155,7 @@ namespace SafeGuard.OutlookPlugin
                     {
                         // RTF mail on Outlook 16 is refused unless the configuration forces it:
                         // the user is notified and sending is cancelled.
-                        if (IsOutlook2016() && !config.IsOutlook2016RtfForced() && bodyFormat.Equals("RTF"))
+                        if (IsOutlook2016() && !config.IsOutlook2016RtfForced() && bodyFormat.Equals(Constants.BodyFormatRTF))
                         {
                             var handler = DialogHandlerFactory.GetDialogHandler();
                             handler.ShowNotification(NotificationType.Outlook2016RTFMailNotSupported);

@@ -200,7 +200,7 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
         {
             get
             {
-                if ("HTML".Equals(this.BodyFormat))
+                if (Constants.BodyFormatHTML.Equals(this.BodyFormat))
                 {
                     return this.mailItem.Resource.HTMLBody;
                 }
@@ -223,11 +223,11 @@ namespace SafeGuard.OutlookPlugin.Wrapper.MailItem
                     switch (format)
                     {
                         case OlBodyFormat.olFormatPlain:
-                            return "PLAIN";
+                            return Constants.BodyFormatPlain;
                         case OlBodyFormat.olFormatHTML:
-                            return "HTML";
+                            return Constants.BodyFormatHTML;
                         case OlBodyFormat.olFormatRichText:
-                            return "RTF";
+                            return Constants.BodyFormatRTF;
                     }
 
                     return format.ToString();
