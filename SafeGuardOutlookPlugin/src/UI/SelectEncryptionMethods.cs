@@ -30,8 +30,8 @@ namespace SafeGuard.OutlookPlugin.UI
             if (affectedAttachments != null || affectedUnknownAttachments != null)
             {
                 var attachmentsControl = new DisplayListAttachmentsControl(
-                    affectedAttachments != null ? UiControlHelper.CreateListView(affectedAttachments) : null, Properties.Resources.ID_HTML_LIST_DESC,
-                    affectedUnknownAttachments != null ? UiControlHelper.CreateListView(affectedUnknownAttachments) : null, Properties.Resources.ID_UNKNOWN_LIST_DESC,
+                    affectedAttachments != null ? UiControlHelper.CreateListText(affectedAttachments) : null, Properties.Resources.ID_HTML_LIST_DESC,
+                    affectedUnknownAttachments != null ? UiControlHelper.CreateListText(affectedUnknownAttachments) : null, Properties.Resources.ID_UNKNOWN_LIST_DESC,
                     this.htmlAndPlainControl.Width);
                 this.flowLayoutPanel1.Controls.Add(attachmentsControl);
                 this.flowLayoutPanel1.Controls.SetChildIndex(attachmentsControl, 0);

@@ -21,8 +21,8 @@ namespace SafeGuard.OutlookPlugin.UI
             this.checkBoxDontShowAgain.Visible = initDialogType == UiControlHelper.InitializeEncryptionDialog.Html5ConfirmationDialog;
 
             var attachmentsControl = new DisplayListAttachmentsControl(
-                affectedAttachments != null ? UiControlHelper.CreateListView(affectedAttachments) : null, Properties.Resources.ID_HTML_LIST_DESC,
-                affectedUnknownAttachments != null ? UiControlHelper.CreateListView(affectedUnknownAttachments) : null, Properties.Resources.ID_UNKNOWN_LIST_DESC,
+                affectedAttachments != null ? UiControlHelper.CreateListText(affectedAttachments) : null, Properties.Resources.ID_HTML_LIST_DESC,
+                affectedUnknownAttachments != null ? UiControlHelper.CreateListText(affectedUnknownAttachments) : null, Properties.Resources.ID_UNKNOWN_LIST_DESC,
                 this.labelMessage.Width);
             this.flowLayoutPanel1.Controls.Add(attachmentsControl);
             this.flowLayoutPanel1.Controls.SetChildIndex(attachmentsControl, 1);

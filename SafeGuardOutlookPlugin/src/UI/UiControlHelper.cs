@@ -19,7 +19,7 @@ namespace SafeGuard.OutlookPlugin.UI
 {
   public static class UiControlHelper
   {
-    public static string CreateListView(IEnumerable<string> attachmentList)
+    public static string CreateListText(IEnumerable<string> attachmentList)
     {
       // Null gives an empty string; otherwise the names are joined with a comma and a space, so
       // a.doc and b.pdf become "a.doc, b.pdf".
@@ -129,7 +129,7 @@ namespace SafeGuard.OutlookPlugin.UI
     /// <summary>
     /// Subtracts a fixed 50, so 400 gives 350; nothing stops widths under 50 from going negative.
     /// </summary>
-    public static int SetSizeForText(int width)
+    public static int GetTextWidth(int width)
     {
       return width - 50;
     }

@@ -12,8 +12,8 @@ namespace SafeGuard.OutlookPlugin.UI.DialogActions
     {
       InitializeComponent();
 
-      this.labelDescription.Width = UiControlHelper.SetSizeForText(width);
-      this.labelList.Width = UiControlHelper.SetSizeForText(width);
+      this.labelDescription.Width = UiControlHelper.GetTextWidth(width);
+      this.labelList.Width = UiControlHelper.GetTextWidth(width);
 
       this.labelDescription.Text = description;
       this.labelDescription.Visible = !String.IsNullOrWhiteSpace(description);
