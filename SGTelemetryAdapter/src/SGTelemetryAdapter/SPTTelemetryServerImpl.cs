@@ -77,17 +77,33 @@ namespace SGTelemetryAdapter
 				lock (syncRoot)
 				{
 					running = false;
-					if (waiting != null)
-					{
-						waiting.Dispose(); // ends WaitForConnection; an event being read is read to its end
-						waiting = null;
-					}
 					stopped = thread;
 					thread = null;
 				}
 				if (stopped != null)
 				{
+					// a connection ends WaitForConnection (under Mono, closing the pipe meanwhile may leave it waiting
+					// for good); an event being read is read to its end
+					try
+					{
+						using (NamedPipeClientStream wake = new NamedPipeClientStream(".", PipeName, PipeDirection.Out))
+						{
+							wake.Connect(500);
+						}
+					}
+					catch (Exception)
+					{
+						// no pipe: the thread has ended or is ending
+					}
 					stopped.Join();
+				}
+				lock (syncRoot)
+				{
+					if (waiting != null)
+					{
+						waiting.Dispose();
+						waiting = null;
+					}
 				}
 			}
 
@@ -112,7 +128,7 @@ namespace SGTelemetryAdapter
 						{
 							if (!running)
 							{
-								return; // Stop has closed it
+								return; // Stop's connection
 							}
 							connected = listening;
 							// the next instance listens before this one closes: a client that connects meanwhile waits for it
